@@ -1,4 +1,3 @@
-using FoodFriends;
 using UnityEngine;
 using UnityEngine.UI;
 

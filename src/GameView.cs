@@ -923,7 +923,7 @@ public class GameView : BaseView
         FxManager.Get().SpawnFx(UIManager.Get().UIData.Fx_Reward);
         Destroy(true, true);
         UIManager.Get().CreateView(UI_Type_Enum.E_Menu);
-        UIManager.Get().CreateView(GameManager.Get().GameMode == GameMode.GameMode_Map ? UI_Type_Enum.E_WorldMap : UI_Type_Enum.E_BattleMap);
+        UIManager.Get().CreateView(GameManager.Get().GameMode == GameMode.GameMode_Map ? UI_Type_Enum.E_Map : UI_Type_Enum.E_Battle);
         LoadingManager.Get().LoadNextScene("scene_menu");
     }
 
@@ -939,7 +939,7 @@ public class GameView : BaseView
             FxManager.Get().SpawnFx(UIManager.Get().UIData.Fx_Reward);
             Destroy(true, true);
             UIManager.Get().CreateView(UI_Type_Enum.E_Menu);
-            UIManager.Get().CreateView(GameManager.Get().GameMode == GameMode.GameMode_Map ? UI_Type_Enum.E_WorldMap : UI_Type_Enum.E_BattleMap);
+            UIManager.Get().CreateView(GameManager.Get().GameMode == GameMode.GameMode_Map ? UI_Type_Enum.E_Map : UI_Type_Enum.E_Battle);
             LoadingManager.Get().LoadNextScene("scene_menu");
         }));
     }

@@ -143,7 +143,7 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
     //使用资源时就把管线数量调大一些  
     public int MaxDownloadTaskCount = 5;//默认5
 
-    private string hotUpdateUrl = "https://cdn.example/cards/HotUpdate";
+    public string hotUpdateUrl = "https://cdn.example/cards/HotUpdate";
     /// <summary>
     /// 是否完成
     /// </summary>
@@ -213,6 +213,7 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
             }
         }
         StreamWriter sw = File.CreateText(Packager.gameDataVerFiles);
+        sw.NewLine = "\r\n";
         sw.WriteLine("ver:" + gameDataVer);
 
         Packager.StartRecursive(Packager.hotUpdateDownloadPath);
@@ -225,7 +226,7 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
             if (extension.Equals(".meta")) continue;
             long size = new FileInfo(files1[i]).Length;
             string stur = System.IO.Directory.GetParent(files1[i]).ToString();
-            string[] nmp = stur.Split('\\');
+            string[] nmp = stur.Split('\\', '/');
             string at = nmp[nmp.Length - 1];
 
             WriteFile(sw, at + "/" + fileName + extension, files1[i], size);

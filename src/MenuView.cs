@@ -528,7 +528,7 @@ public class MenuView : BaseView
                 slot[temp].gameObject.SetActive(index != -1);
                 slot[temp].sprite = index == -1 ? null : SingletonMonoBehaviour<UIManager>.Get().UIData.UI_Card_Slot[index];
                 slot[temp].SetNativeSize();
-                furymode[temp].SetActive(handCardCount[handCardIndex] >= 10);
+                furymode[temp].SetActive(handCardCount[nextHandCardIndex] >= 10);
                 // The count label changes only when the animation ends, so it shows the old card
                 // until then.
                 cardcount.text = "x" + handCardCount[handCardIndex];

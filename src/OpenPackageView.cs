@@ -388,8 +388,6 @@ public class OpenPackageView : BaseView
 
     private void UpdateCardProperty()
     {
-        if (Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber <= 4)
-        {
             string atkStr = Singleton<DataManager>.Get().GetOriginalDinosaurAttack(cardId[cardIndex]).ToString();
             atk.text = "";
             for (int j = 0; j < atkStr.Length; j++)
@@ -414,7 +412,6 @@ public class OpenPackageView : BaseView
             {
                 hp.text += string.Format("<sprite={0}>", int.Parse(hpStr.Substring(j, 1)) + 10);
             }
-        }
     }
 
     /// <summary>

@@ -1,7 +1,3 @@
-public enum AssetsLoadType{
- Resource,
- AssetBundle
-}
 public enum AnchorPresets
 {
     TopLeft,

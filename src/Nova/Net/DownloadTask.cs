@@ -1,0 +1,9 @@
+namespace Nova.Net
+{
+    /// <summary>
+    /// A download job made by a DownloadTaskFactory.
+    /// </summary>
+    public interface DownloadTask
+    {
+    }
+}
