@@ -2,6 +2,7 @@
 // SaveFile.es3 under Application.persistentDataPath, rewritten on every Save.
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -9,7 +10,12 @@ public static class ES3
 {
     const string FileName = "SaveFile.es3";
 
-    static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+    static readonly JsonSerializerOptions options = new JsonSerializerOptions
+    {
+        IncludeFields = true,
+        WriteIndented = true,
+        Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
+    };
 
     static string FilePath => Path.Combine(UnityEngine.Application.persistentDataPath, FileName);
 

@@ -338,7 +338,8 @@ namespace UnityEngine
         /// <summary>Clicks the topmost active Button whose path ends with the given path: a press frame, then release and onClick.</summary>
         public static string Click(string path)
         {
-            var button = FindAt<Button>(path, b => true);
+            // Of several buttons at that path (e.g. the map's stages), the topmost interactable one.
+            var button = FindAt<Button>(path, b => b.interactable) ?? FindAt<Button>(path, b => true);
             if (button == null) return "error: no active button at " + path;
             if (!button.interactable) return "error: button " + path + " is not interactable";
             var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
