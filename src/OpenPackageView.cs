@@ -238,27 +238,27 @@ public class OpenPackageView : BaseView
             listAnim.DORestart(false);
             for (int i = 0; i < tempCardId.Count; i++)
             {
-                cards[i].sprite = Singleton<DataManager>.Get().DinosaurDatas[cardId[i]].Card;
+                cards[i].sprite = Singleton<DataManager>.Get().DinosaurDatas[tempCardId[i]].Card;
 
-                string atkStr = Singleton<DataManager>.Get().GetOriginalDinosaurAttack(cardId[i]).ToString();
+                string atkStr = Singleton<DataManager>.Get().GetOriginalDinosaurAttack(tempCardId[i]).ToString();
                 atks[i].text = "";
                 for (int j = 0; j < atkStr.Length; j++)
                 {
                     atks[i].text += string.Format("<sprite={0}>", atkStr.Substring(j, 1));
                 }
-                string defStr = Singleton<DataManager>.Get().GetOriginalDinosaurDefence(cardId[i]).ToString();
+                string defStr = Singleton<DataManager>.Get().GetOriginalDinosaurDefence(tempCardId[i]).ToString();
                 defs[i].text = "";
                 for (int j = 0; j < defStr.Length; j++)
                 {
                     defs[i].text += string.Format("<sprite={0}>", defStr.Substring(j, 1));
                 }
-                string speedStr = Singleton<DataManager>.Get().GetOriginalDinosaurSpeed(cardId[i]).ToString();
+                string speedStr = Singleton<DataManager>.Get().GetOriginalDinosaurSpeed(tempCardId[i]).ToString();
                 speeds[i].text = "";
                 for (int j = 0; j < speedStr.Length; j++)
                 {
                     speeds[i].text += string.Format("<sprite={0}>", speedStr.Substring(j, 1));
                 }
-                string hpStr = Singleton<DataManager>.Get().GetOriginalDinosaurHp(cardId[i]).ToString();
+                string hpStr = Singleton<DataManager>.Get().GetOriginalDinosaurHp(tempCardId[i]).ToString();
                 hps[i].text = "";
                 for (int j = 0; j < hpStr.Length; j++)
                 {
