@@ -175,6 +175,10 @@ namespace UnityEngine
         static readonly Type[] art = { typeof(Sprite), typeof(Texture), typeof(Material), typeof(Shader), typeof(AudioClip), typeof(Mesh), typeof(U2D.SpriteAtlas) };
         static readonly Dictionary<string, Layout> layouts = new Dictionary<string, Layout>();
 
+        /// <summary>The source whose ScriptableObject is being read: the assets its fields name load through it.</summary>
+        internal static AssetSource reading;
+        internal virtual Object Reference(string path, Type type) => Resources.Load(path, type);
+
         public Object Load(string path, Type type)
         {
             string name = path.Substring(path.LastIndexOf('/') + 1);
@@ -193,7 +197,11 @@ namespace UnityEngine
             {
                 byte[] json = Read(path, ".json");
                 if (json == null) return null;
-                var so = (ScriptableObject)JsonUtility.FromJson(Encoding.UTF8.GetString(json), type);
+                var outer = reading;
+                reading = this;
+                ScriptableObject so;
+                try { so = (ScriptableObject)JsonUtility.FromJson(Encoding.UTF8.GetString(json), type); }
+                finally { reading = outer; }
                 so.name = name;
                 return so;
             }
@@ -251,8 +259,11 @@ namespace UnityEngine
                 return null;
             }
             public override IEnumerable<string> List(string folder) => files.Keys.Select(k => k.Substring(0, k.LastIndexOf('.')));
+            // A bundle's asset names others by path: they come from the loaded bundles (its dependencies), not Resources.
+            internal override Object Reference(string path, Type type) => loaded.Select(b => b.source.Load(path, type)).FirstOrDefault(o => o != null);
         }
         readonly ZipSource source = new ZipSource();
+        static readonly List<AssetBundle> loaded = new List<AssetBundle>();
 
         /// <summary>The stand-in bundle is a zip; null (with an error) when the file isn't one.</summary>
         public static AssetBundle LoadFromFile(string path)
@@ -266,6 +277,7 @@ namespace UnityEngine
                         if (e.FullName.EndsWith("/")) continue;
                         using (var s = e.Open()) using (var m = new MemoryStream()) { s.CopyTo(m); bundle.source.files[e.FullName] = m.ToArray(); }
                     }
+                loaded.Add(bundle);
                 return bundle;
             }
             catch (Exception e)
@@ -317,7 +329,7 @@ namespace UnityEngine
             if (type.IsEnum) return Enum.ToObject(type, e.GetInt64());
             if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(e.GetDouble(), type, CultureInfo.InvariantCulture);
             if (typeof(Object).IsAssignableFrom(type) && !typeof(ScriptableObject).IsAssignableFrom(type))
-                return e.ValueKind == JsonValueKind.String && e.GetString().Length > 0 ? Resources.Load(e.GetString(), type) : null;
+                return e.ValueKind == JsonValueKind.String && e.GetString().Length > 0 ? (AssetSource.reading ?? Resources.Source).Reference(e.GetString(), type) : null;
             if (type.IsArray)
             {
                 var items = e.EnumerateArray().Select(x => Read(x, type.GetElementType())).ToArray();
