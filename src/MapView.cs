@@ -40,7 +40,6 @@ public class MapView : BaseView
                 item.InitUI(i);
                 items.Add(item);
             }
-            DataManager.Get().RefreshMapView = false;
         }
         else if (DataManager.Get().RefreshMapView)
         {

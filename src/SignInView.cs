@@ -8,7 +8,6 @@ using UnityEngine.UI;
 public class SignInView : BaseView
 {
     private Button closebtn;
-    private Button gainbtn;
     private Button adgainbtn;
     private Button[] daybtn = new Button[7];
     private Text[] dayreward = new Text[7];
@@ -39,17 +38,6 @@ public class SignInView : BaseView
             dayreward[i] = this.GetChildComponent<Text>("reward", daybtn[i].gameObject);
             daystate[i] = this.GetChildComponent<Image>("state", daybtn[i].gameObject);
         }
-        gainbtn = this.GetChildComponent<Button>("root/gainbtn", false);
-        gainbtn.onClick.AddListener(() =>
-        {
-            SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
-            if (!CanSignIn())
-            {
-                FxManager.Get().SpawnFx(UIManager.Get().UIData.Fx_Tips, TipsType.TipsType_TodayIsNotSignInDay);
-                return;
-            }
-            Gain(1);
-        });
         adgainbtn = this.GetChildComponent<Button>("root/adgainbtn", false);
         adgainbtn.onClick.AddListener(() =>
         {
@@ -74,17 +62,12 @@ public class SignInView : BaseView
 
     protected override void OnInit()
     {
-        // A finished streak starts over on a new day, as DataManager does on launch.
-        if (CanSignIn() && DataManager.Get().SignInRewardTimes >= 7)
-        {
-            DataManager.Get().SignInRewardTimes = 0;
-        }
         UpdateUI();
     }
 
     private bool CanSignIn()
     {
-        return DataManager.Get().SignInRewardTime != DateTime.Now.DayOfYear && DataManager.Get().SignInRewardTimes < 7;
+        return DataManager.Get().SignInRewardTime != DateTime.Now.DayOfYear;
     }
 
     private void UpdateUI()
@@ -110,8 +93,6 @@ public class SignInView : BaseView
 
     private void Gain(int multiple)
     {
-        if (!CanSignIn())
-            return;
         DataManager.Get().Coin += signInReward[DataManager.Get().SignInRewardTimes] * multiple;
         ES3.Save("Coin", DataManager.Get().Coin);
         DataManager.Get().SignInRewardTime = DateTime.Now.DayOfYear;
