@@ -7,6 +7,6 @@ public class BootTests
         var answers = game.Play("wait 10", "show");
         Assert.Contains("gold \"100\"", answers[1]);
         Assert.Contains("[scene] scene_menu", game.Log);
-        Assert.Equal(true, (bool)game.Save["DataInit"]);
+        Assert.True((bool)game.Save["DataInit"]);
     }
 }
