@@ -265,11 +265,7 @@ namespace DG.Tweening
         }
 
         /// <summary>-1 loops for ever; 0 counts as 1.</summary>
-        public static T SetLoops<T>(this T t, int loops) where T : Tween
-        {
-            t.loops = loops < 0 ? -1 : loops;
-            return t;
-        }
+        public static T SetLoops<T>(this T t, int loops) where T : Tween => t.SetLoops(loops, t.loopType);
 
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {

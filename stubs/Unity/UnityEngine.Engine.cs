@@ -19,7 +19,6 @@ namespace UnityEngine
         /// <summary>Scene name -> what builds its objects (scenes themselves are not written).</summary>
         public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
         internal static bool quitRequested;
-        public static bool QuitRequested => quitRequested;
 
         static readonly List<GameObject> roots = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -31,7 +30,6 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly List<Func<bool>> pendingIo = new List<Func<bool>>();
         static string pendingScene;
-        static bool inEndOfFrame;
 
         // ---------------- tree ----------------
         internal static void AddRoot(GameObject go) { if (!roots.Contains(go)) roots.Add(go); }
