@@ -324,13 +324,13 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
             string[] kk = item.Split('.');
             if (kk[1].Equals("json"))
             {
-                string target = Packager.hotUpdateDownloadPath + "/json/" + item;
+                string target = Packager.hotUpdateDownloadPath + "/" + item;
                 if (IsUnderDownloadPath(target))
                     File.Delete(target);
             }
             if (kk[1].Equals("unity3d") || kk[1].Equals("manifest"))
             {
-                string target = Packager.hotUpdateDownloadPath + "/bundles/" + item;
+                string target = Packager.hotUpdateDownloadPath + "/" + item;
                 if (IsUnderDownloadPath(target))
                     File.Delete(target);
             }

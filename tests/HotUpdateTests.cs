@@ -69,11 +69,13 @@ public class HotUpdateTests : IClassFixture<Cdn>
         Directory.CreateDirectory(bundles);
         File.WriteAllBytes(Path.Combine(bundles, "data.unity3d"), cdn.Get("bundles/data.unity3d"));
         File.WriteAllText(Path.Combine(bundles, "UI.unity3d"), "an older bundle");
+        File.WriteAllText(Path.Combine(bundles, "old.unity3d"), "a bundle the CDN no longer serves");
         var old = new DateTime(2001, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         File.SetLastWriteTimeUtc(Path.Combine(bundles, "data.unity3d"), old);
 
         Assert.Contains("gold \"100\"", game.Play("wait 10", "show")[1]);
         Assert.Equal(old, File.GetLastWriteTimeUtc(Path.Combine(bundles, "data.unity3d")));
         Assert.Equal(cdn.Get("bundles/UI.unity3d"), File.ReadAllBytes(Path.Combine(bundles, "UI.unity3d")));
+        Assert.False(File.Exists(Path.Combine(bundles, "old.unity3d")));
     }
 }
