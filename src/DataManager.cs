@@ -235,7 +235,8 @@ public class DataManager : Singleton<DataManager>
             // 初始化游戏内数据
             ES3.Save("DataInit", true);
             // 头像
-            ES3.Save("Head", UnityEngine.Random.Range(0, 50));
+            Head = UnityEngine.Random.Range(0, 50);
+            ES3.Save("Head", Head);
             // 金币
             ES3.Save("Coin", Coin);
             // 刷新商店

@@ -8,5 +8,6 @@ public class BootTests
         Assert.Contains("gold \"100\"", answers[1]);
         Assert.Contains("[scene] scene_menu", game.Log);
         Assert.True((bool)game.Save["DataInit"]);
+        Assert.Contains("head [ui_head_" + ((int)game.Save["Head"]).ToString("00") + "]", answers[1]);
     }
 }
