@@ -479,6 +479,7 @@ public class CardInventoryView : BaseView
         // time.
         Singleton<DataManager>.Get().DinosaurCardCount[selectCardIndex] -= curRecycleCount;
         ES3.Save(nameof(DataManager.DinosaurCardCount), Singleton<DataManager>.Get().DinosaurCardCount);
+        requaireRefresh = true;
         // allCardItems was filled in descending card index, so card i sits at position Length - 1
         // - i. The constant 79 gives that position only when DinosaurCardCount has exactly 80
         // entries.

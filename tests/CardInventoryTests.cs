@@ -47,14 +47,17 @@ public class CardInventoryTests
     [Fact]
     public void TheRecycleCountStaysWithinOneAndTheCopiesOwned()
     {
-        using var game = Owning(new[] { -1, -1, -1 }, 0, 0, 0);
-        var a = game.Play("wait 10", "click bottom/cardinventorybtn", "click " + Top, "click detail/recyclebtn", "click recycle/reducebtn", "show",
-            "click recycle/addbtn", "click recycle/addbtn", "click recycle/addbtn", "show", "click recycle/recyclebtn");
-        Assert.Equal("recyclecount \"1\"", GameRun.Line(a[5], "recyclecount").Trim());
-        Assert.Equal("price \"5\"", GameRun.Line(a[5], "price").Trim());
-        Assert.Equal("recyclecount \"3\"", GameRun.Line(a[9], "recyclecount").Trim());
-        Assert.Equal("price \"15\"", GameRun.Line(a[9], "price").Trim());
+        using var game = Owning(new[] { 1, -1, -1 }, 0, 0, 0, 1);
+        var a = game.Play("wait 10", "click bottom/cardinventorybtn", "click mycard0/switchbtn", "click switchpopup/closebtn",
+            "click " + Top, "click detail/recyclebtn", "click recycle/reducebtn", "show",
+            "click recycle/addbtn", "click recycle/addbtn", "click recycle/addbtn", "show", "click recycle/recyclebtn", "click mycard0/switchbtn", "show");
+        Assert.Equal("recyclecount \"1\"", GameRun.Line(a[7], "recyclecount").Trim());
+        Assert.Equal("price \"5\"", GameRun.Line(a[7], "price").Trim());
+        Assert.Equal("recyclecount \"3\"", GameRun.Line(a[11], "recyclecount").Trim());
+        Assert.Equal("price \"15\"", GameRun.Line(a[11], "price").Trim());
         Assert.Equal(515, (int)game.Save["Coin"]);
         Assert.Equal(0, (int)game.Save["DinosaurCardCount"][0]);
+        // the reopened switch list leaves out the card with no copies left
+        Assert.DoesNotContain("[card_00]", a[14].Substring(a[14].IndexOf("switchpopup")));
     }
 }
