@@ -67,7 +67,7 @@ public class SignInView : BaseView
 
     private bool CanSignIn()
     {
-        return DataManager.Get().SignInRewardTime != DateTime.Now.DayOfYear;
+        return DataManager.Get().SignInRewardTimes < signInReward.Length && DataManager.Get().SignInRewardTime != DateTime.Now.DayOfYear;
     }
 
     private void UpdateUI()
