@@ -24,6 +24,7 @@ public class SaveLoadManagerMethodBinaryEncrypted : SaveLoadManagerEncrypter, IS
     public object Load(System.Type objectType, FileStream saveFile)
     {
         BinaryFormatter binaryReader = new BinaryFormatter();
+        binaryReader.Binder = new SaveLoadManagerBinder(objectType);
         MemoryStream memoryStream = new MemoryStream();
 
         try

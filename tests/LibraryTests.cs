@@ -17,6 +17,12 @@ public class LibraryTests : IDisposable
         public int[] Cards;
     }
 
+    [Serializable]
+    public class Settings
+    {
+        public string Name;
+    }
+
     class OtherKeyJson : SaveLoadManagerMethodJsonEncrypted { public OtherKeyJson() { Key = "another key"; } }
     class OtherKeyBinary : SaveLoadManagerMethodBinaryEncrypted { public OtherKeyBinary() { Key = "another key"; } }
 
@@ -24,16 +30,16 @@ public class LibraryTests : IDisposable
 
     public void Dispose() => Directory.Delete(Dir, true);
 
-    object SaveThenLoad(ISaveLoadManagerMethod saver, ISaveLoadManagerMethod loader, object o)
+    object SaveThenLoad(ISaveLoadManagerMethod saver, ISaveLoadManagerMethod loader, object o, Type asked = null)
     {
         string f = Path.Combine(Dir, Guid.NewGuid() + ".sav");
         saver.Save(o, new FileStream(f, FileMode.Create));
         using var load = new FileStream(f, FileMode.Open);
-        return loader.Load(o.GetType(), load);
+        return loader.Load(asked ?? o.GetType(), load);
     }
 
     [Fact]
-    public void EachSaveMethodLoadsBackWhatItSavedAndAWrongKeyLoadsNull()
+    public void EachSaveMethodLoadsBackWhatItSavedAWrongKeyLoadsNullAndBinaryRefusesAnotherType()
     {
         var p = new Progress { Name = "rex", Level = 7, Cards = new[] { 3, 1 } };
         ISaveLoadManagerMethod[] methods = { new SaveLoadManagerMethodJson(), new SaveLoadManagerMethodJsonEncrypted(),
@@ -54,6 +60,10 @@ public class LibraryTests : IDisposable
         }
         finally { Console.SetError(err); }
         Assert.Equal(2, log.ToString().Split("Encryption key error").Length - 1);
+
+        // A binary file replaced by one that holds another type is refused, not built.
+        foreach (var m in methods.Skip(2))
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => SaveThenLoad(m, m, new Settings { Name = "other" }, typeof(Progress)));
     }
 
     [Fact]
