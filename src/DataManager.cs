@@ -746,8 +746,8 @@ public class DataManager : Singleton<DataManager>
     {
         // The ratio is a percentage. For example, 100 with a ratio of 20 gives 120. Fractions are
         // cut off by the int cast.
-        int myAttack = (int)(DinosaurDatas[myId].Defence + DinosaurDatas[myId].Defence * myRatio / 100);
-        int enemyAttack = (int)(DinosaurDatas[enemyId].Defence + DinosaurDatas[enemyId].Defence * enemyRatio / 100);
+        int myAttack = (int)(DinosaurDatas[myId].Attack + DinosaurDatas[myId].Attack * myRatio / 100);
+        int enemyAttack = (int)(DinosaurDatas[enemyId].Attack + DinosaurDatas[enemyId].Attack * enemyRatio / 100);
         // A tie goes to the player.
         bool result = myAttack - enemyAttack >= 0 ? true : false;
         // damage gets the smaller of the two values, the one from the losing side.

@@ -74,7 +74,7 @@ public class MapItemView : BaseView
         select.SetActive(index == Singleton<DataManager>.Get().MapIndex);
         if (index == Singleton<DataManager>.Get().MapIndex)
         {
-            selectfx.DORotate(Vector3.forward * -360, 30, RotateMode.Fast).SetLoops(-1, LoopType.Restart).SetEase(Ease.Linear);
+            selectfx.DORotate(Vector3.forward * -360, 30, RotateMode.FastBeyond360).SetLoops(-1, LoopType.Restart).SetEase(Ease.Linear);
             selectmark.DOLocalMoveY(320, 0.5f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutQuad);
             
         }
@@ -160,7 +160,7 @@ public class MapItemView : BaseView
         select.SetActive(index == Singleton<DataManager>.Get().MapIndex);
         if (index == Singleton<DataManager>.Get().MapIndex)
         {
-            selectfx.DORotate(Vector3.forward * -360, 30, RotateMode.Fast).SetLoops(-1, LoopType.Restart).SetEase(Ease.Linear);
+            selectfx.DORotate(Vector3.forward * -360, 30, RotateMode.FastBeyond360).SetLoops(-1, LoopType.Restart).SetEase(Ease.Linear);
             selectmark.DOLocalMoveY(320, 0.5f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutQuad);
         }     
         selectbtn.interactable = index == Singleton<DataManager>.Get().MapIndex;

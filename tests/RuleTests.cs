@@ -21,17 +21,17 @@ public class RuleTests
     }
 
     [Fact]
-    public void BattleResultComparesDefenceWithItsPercentBonusAndATieGoesToThePlayer()
+    public void BattleResultComparesAttackWithItsPercentBonusAndATieGoesToThePlayer()
     {
         var data = Data();
         int damage = 0;
-        int def0 = data.DinosaurDatas[0].Defence;
+        int atk0 = data.DinosaurDatas[0].Attack;
         Assert.True(data.GetBattleResult(0, 0, 0, 0, ref damage));
-        Assert.Equal(def0, damage);
+        Assert.Equal(atk0, damage);
         Assert.False(data.GetBattleResult(0, 0, 0, 10, ref damage));
-        Assert.Equal(def0, damage);
+        Assert.Equal(atk0, damage);
         Assert.True(data.GetBattleResult(0, 20, 0, 10, ref damage));
-        Assert.Equal((int)(def0 + def0 * 10f / 100), damage);
+        Assert.Equal((int)(atk0 + atk0 * 10f / 100), damage);
     }
 
     [Fact]
@@ -45,6 +45,20 @@ public class RuleTests
         Assert.Equal(data.DinosaurDatas[6].Defence, data.GetDinosaurDefence(6));
         Assert.Equal(0, data.GetDinosaurSpeed(-1));
         Assert.Equal(data.GetDinosaurAttack(5), data.GetDinosaurAttack(5, 3));
+    }
+
+    [Fact]
+    public void TheCurrentStagesEffectTurnsAFullCircleEvery30Seconds()
+    {
+        var data = Singleton<DataManager>.Get();
+        data.DinosaurDatas = Data().DinosaurDatas;
+        data.MapDatas = Resources.Load<MapDataList>("data/data_map_all").MapDatas.ToArray();
+        data.MapIndex = 0;
+        var item = SingletonMonoBehaviour<UIManager>.Get().CreateView<MapItemView>(UI_Type_Enum.E_MapItem);
+        item.InitUI(0);
+        EngineHost.Run(7.5f);
+        Assert.Equal(-90f, item.transform.Find("select/fx").localEulerAngles.z, 1f);
+        UnityEngine.Object.DestroyImmediate(item.gameObject);
     }
 
     class Listener : BaseViewAction
