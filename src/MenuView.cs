@@ -290,6 +290,9 @@ public class MenuView : BaseView
         {
             handCardIndex = 0;
             nextHandCardIndex = 1;
+            // The stack starts over: object 0 is the top card again and object 1 goes underneath.
+            handleIndex = 0;
+            handleCardRect[1].SetAsFirstSibling();
 
             handleCardIcon[handCardIndex].sprite = Singleton<DataManager>.Get().DinosaurDatas[handCard[handCardIndex]].Card;
             int attack = Singleton<DataManager>.Get().GetDinosaurAttack(handCard[handCardIndex]);
@@ -478,7 +481,7 @@ public class MenuView : BaseView
             handleCardRect[handleIndex].DOLocalMoveX(2, 0.125f).SetDelay(0.125f).OnComplete(() =>
             {
                 handleCardRect[temp].localEulerAngles = Vector3.zero;
-                handleCard[handleIndex].interactable = true;
+                handleCard[temp].interactable = true;
 
                 // Both positions advance and wrap to 0 at handCard.Count. With 3 cards, for
                 // example, 2 goes to 0.

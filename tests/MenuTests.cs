@@ -11,10 +11,20 @@ public class MenuTests
     {
         using var game = new GameRun();
         game.FinishedGuide(500, 37, 34, 34, 34, 34, 34, 34, 34, 34, 34, 34, 27, 27, 13);
-        var a = game.Play("wait 10", "drag mid/handle/card1 540 900 600 900", "show", "drag mid/handle/card1 540 900 740 900", "wait 1", "show");
-        Assert.Matches(@"card2 \(button\) \[card_34\]" + Stats + @"furymode\n\s+card1 \(button\) \[card_37\]" + Stats + @"value\n\s+count ""x1""", a[2]);
-        // the card that went under is refilled with card 27 (two copies): no fury mark of its own
-        Assert.Matches(@"card1 \(button, off\) \[card_27\]" + Stats + @"card2 \(button\) \[card_34\]" + Stats + @"furymode\n\s+value\n\s+count ""x10""", a[5]);
+        game.EditSave(s =>
+        {
+            s["StoreRefreshTime"] = DateTime.Now.DayOfYear;
+            s["StoreCardId"] = new JsonArray(13, 13, 13, 13);
+            s["StoreCardSoldOut"] = new JsonArray(false, false, false, false);
+        });
+        var a = game.Play("wait 10", "drag mid/handle/card1 540 900 600 900", "show", "drag mid/handle/card1 540 900 740 900", "wait 1", "show",
+            "click bottom/storebtn", "click item1", "click root/closebtn", "show");
+        string start = @"card2 \(button\) \[card_34\]" + Stats + @"furymode\n\s+card1 \(button\) \[card_37\]" + Stats + @"value\n\s+count ""x1""";
+        Assert.Matches(start, a[2]);
+        // the card that went under is refilled with card 27 (two copies) and takes input again
+        Assert.Matches(@"card1 \(button\) \[card_27\]" + Stats + @"card2 \(button\) \[card_34\]" + Stats + @"furymode\n\s+value\n\s+count ""x10""", a[5]);
+        // a purchase redraws the stack after that odd swipe: card 37 is on top again with its count
+        Assert.Matches(start, a[9]);
     }
 
     [Fact]
