@@ -58,8 +58,7 @@ public class PrepareView : BaseView
     private TextMeshProUGUI infopopuphp;
     private Text infopopupcount;
     /// <summary>
-    /// Starts at -1 so that the first OpenInfoPopup leaves lastSlotIndex different from slotIndex,
-    /// which makes the first switch popup build its list.
+    /// Starts at -1: no slot has been inspected yet.
     /// </summary>
     private int slotIndex = -1;
 
@@ -72,10 +71,10 @@ public class PrepareView : BaseView
     //动画遮罩
     private GameObject mask;
     /// <summary>
-    /// lastSlotIndex is the slot inspected before the current one. cardIndex is the card id in the
-    /// current slot when its info popup opened.
+    /// lastSlotIndex is the slot the switch list was last built for (-1 before the first build).
+    /// cardIndex is the card id in the current slot when its info popup opened.
     /// </summary>
-    private int lastSlotIndex, cardIndex;
+    private int lastSlotIndex = -1, cardIndex;
 
     private void Awake()
     {
@@ -313,8 +312,6 @@ public class PrepareView : BaseView
     {
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
 
-        // Remember the previous slot so OpenSwitchPopup can tell whether its list is stale.
-        lastSlotIndex = this.slotIndex;
         this.slotIndex = slotIndex;
         // The info and switch popups use this card id, captured now, even if the slot changes
         // later.
@@ -381,6 +378,8 @@ public class PrepareView : BaseView
         {
             // The flag is cleared before rebuilding, so one request causes exactly one rebuild.
             Singleton<DataManager>.Get().RefreshPrepareViewSwitchPopup = false;
+            // Remember the slot the list is built for, so OpenSwitchPopup can tell whether it is stale.
+            lastSlotIndex = slotIndex;
 
             if (cardItems.Count > 0)
             {

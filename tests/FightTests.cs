@@ -23,6 +23,18 @@ public class FightTests
         game.Play(ToFight.Concat(Enumerable.Range(0, 40).SelectMany(_ => new[] { "wait 2", "show" })).Concat(after).ToArray());
 
     [Fact]
+    public void PrepareSwitchListServesTheSlotInspectedLastEvenIfItsInfoWasClosedFirst()
+    {
+        using var game = Lineup(0, 11, 10, 9, 20);
+        game.EditSave(s => s["DinosaurCardSlot"] = new JsonArray(11, 10, 9));
+        const string Item = "switchpopup/scrollview/viewport/content/prefab_ui_card(Clone)/card";
+        game.Play(ToFight.Take(5).Concat(new[] { "click mycard/card1", "click infopopup/switchbtn", "click switchpopup/closebtn",
+            "click mycard/card2", "click infopopup/mask", "click mycard/card2", "click infopopup/switchbtn", "click " + Item }).ToArray());
+        // slot 1's list (cards 20, 11, 9): its last card, 9, swaps places with slot 1's card 10
+        Assert.Equal("[11,9,10]", game.Save["DinosaurCardSlot"].ToJsonString());
+    }
+
+    [Fact]
     public void StageOneIsFoughtFromSelectToReward()
     {
         using var game = Lineup(0, 11, 10, 9);
