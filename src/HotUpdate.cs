@@ -207,7 +207,7 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
         if (File.Exists(Packager.gameDataVerFiles))
         {
             string[] files = File.ReadAllLines(Packager.gameDataVerFiles);
-            if (files.Length > 1)
+            if (files.Length > 0)
             {
                 gameDataVer = files[0].Substring(4);
             }
@@ -249,12 +249,17 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
         UnityWebRequest request = UnityWebRequest.Get( new Uri(hotUpdateUrl + "/versionfile.txt"));
         yield return request.SendWebRequest();
 
-        if (request.isNetworkError)
+        // Without the server's list nothing is updated or deleted: the game goes on with the files it has.
+        if (request.isNetworkError || request.isHttpError)
         {
             Debug.LogError("js----" + request.error);
+            request.Dispose();
+            HotUpdateCompleted();
+            yield break;
         }
 
         string[] lines = request.downloadHandler.text.Replace("\r\n", ",").Split(',');
+        request.Dispose();
 
         for (int i = 1; i < lines.Length; i++)
         {
@@ -281,6 +286,7 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
                 string[] file = lines[i].Split('|');
                 localFiles.Add(file[0], file[1]);
             }
+            request.Dispose();
         }
 
         foreach (var item in webFiles)
@@ -321,14 +327,14 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
     {
         foreach (var item in requaireDeleteFiles)
         {
-            string[] kk = item.Split('.');
-            if (kk[1].Equals("json"))
+            string kk = Path.GetExtension(item);
+            if (kk.Equals(".json"))
             {
                 string target = Packager.hotUpdateDownloadPath + "/" + item;
                 if (IsUnderDownloadPath(target))
                     File.Delete(target);
             }
-            if (kk[1].Equals("unity3d") || kk[1].Equals("manifest"))
+            if (kk.Equals(".unity3d") || kk.Equals(".manifest"))
             {
                 string target = Packager.hotUpdateDownloadPath + "/" + item;
                 if (IsUnderDownloadPath(target))
@@ -394,7 +400,7 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
             yield return new WaitForSeconds(0.02f);
         }
 
-        if (webRequest.isDone == true)
+        if (!webRequest.isNetworkError && !webRequest.isHttpError)
         {
             Byte[] results = webRequest.downloadHandler.data;
             string dir = Path.GetDirectoryName(savePath);
@@ -403,7 +409,10 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
                 Directory.CreateDirectory(dir);
             }
             File.WriteAllBytes(savePath, results);
+            // index 0 is the version file, which the total size leaves out
+            if (index > 0) currentDownloadSize += results.Length;
         }
+        webRequest.Dispose();
         addProgressArray[index] = 1;
         if (downloadIndex < allDownloadRequest.Count)
         {

@@ -6,7 +6,7 @@ using System.Net.Sockets;
 /// <summary>The CDN stand-in (stubs/cdn/cdn.sh) on a free loopback port, for the tests of this class.</summary>
 public sealed class Cdn : IDisposable
 {
-    public readonly string Url;
+    public readonly string Url, Www;
     readonly Process process;
     readonly HttpClient client = new HttpClient();
 
@@ -19,6 +19,7 @@ public sealed class Cdn : IDisposable
         Url = "http://127.0.0.1:" + port;
         string dir = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(dir, "stubs/cdn/cdn.sh"))) dir = Path.GetDirectoryName(dir);
+        Www = Path.Combine(dir, "stubs/cdn/www");
         process = Process.Start(new ProcessStartInfo("bash", "stubs/cdn/cdn.sh " + port) { WorkingDirectory = dir });
         for (var until = DateTime.UtcNow.AddSeconds(60); ; Thread.Sleep(100))
         {
@@ -70,6 +71,7 @@ public class HotUpdateTests : IClassFixture<Cdn>
         File.WriteAllBytes(Path.Combine(bundles, "data.unity3d"), cdn.Get("bundles/data.unity3d"));
         File.WriteAllText(Path.Combine(bundles, "UI.unity3d"), "an older bundle");
         File.WriteAllText(Path.Combine(bundles, "old.unity3d"), "a bundle the CDN no longer serves");
+        File.WriteAllText(Path.Combine(bundles, "bundles"), "a stale file without an extension");
         var old = new DateTime(2001, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         File.SetLastWriteTimeUtc(Path.Combine(bundles, "data.unity3d"), old);
 
@@ -77,5 +79,25 @@ public class HotUpdateTests : IClassFixture<Cdn>
         Assert.Equal(old, File.GetLastWriteTimeUtc(Path.Combine(bundles, "data.unity3d")));
         Assert.Equal(cdn.Get("bundles/UI.unity3d"), File.ReadAllBytes(Path.Combine(bundles, "UI.unity3d")));
         Assert.False(File.Exists(Path.Combine(bundles, "old.unity3d")));
+    }
+
+    [Fact]
+    public void AFailedVersionFileOrDownloadLeavesTheLocalBundlesAsTheyAre()
+    {
+        // /broken lists UI.unity3d under another md5 but serves no bundles; /missing serves nothing.
+        Directory.CreateDirectory(Path.Combine(cdn.Www, "broken"));
+        string list = File.ReadAllText(Path.Combine(cdn.Www, "versionfile.txt"));
+        string ui = list.Split("\r\n").First(l => l.StartsWith("bundles/UI.unity3d|")).Split('|')[1];
+        File.WriteAllText(Path.Combine(cdn.Www, "broken", "versionfile.txt"), list.Replace(ui, new string('0', 32)));
+        foreach (string url in new[] { cdn.Url + "/broken", cdn.Url + "/missing" })
+        {
+            using var game = new GameRun { Bundles = url };
+            string bundles = Path.Combine(game.SaveDir, "bundles");
+            Directory.CreateDirectory(bundles);
+            foreach (string name in new[] { "data.unity3d", "UI.unity3d" })
+                File.WriteAllBytes(Path.Combine(bundles, name), cdn.Get("bundles/" + name));
+            Assert.Contains("gold \"100\"", game.Play("wait 10", "show")[1]);
+            Assert.Equal(cdn.Get("bundles/UI.unity3d"), File.ReadAllBytes(Path.Combine(bundles, "UI.unity3d")));
+        }
     }
 }
