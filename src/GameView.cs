@@ -528,10 +528,10 @@ public class GameView : BaseView
         myshieldroot.SetActive(true);
         enemyshieldroot.SetActive(true);
         yield return new WaitForSeconds(0.5f);
-        // A shield dissolves when its card's defence is below the opposing attack, the same test
+        // A shield dissolves when the opposing attack reaches its card's defence, the same test
         // that decides full damage in the first two attacks.
-        bool myDissolve = myCardDef[roundIndex - 1] < enemyCardAtk[roundIndex - 1];
-        bool enemyDissolve = enemyCardDef[roundIndex - 1] < myCardAtk[roundIndex - 1];
+        bool myDissolve = myCardDef[roundIndex - 1] <= enemyCardAtk[roundIndex - 1];
+        bool enemyDissolve = enemyCardDef[roundIndex - 1] <= myCardAtk[roundIndex - 1];
         if (myDissolve || enemyDissolve)
         {
             float dissolve = 0;
@@ -767,7 +767,7 @@ public class GameView : BaseView
         // side from the text.
         myreflectexplosion.SetActive(isReflect && !playerTurn);
         enemyreflectexplosion.SetActive(isReflect && playerTurn); 
-        (isReflect && !playerTurn ? myshield : enemyshield).SetFloat("_Dissolve", 1);
+        if (isReflect) (!playerTurn ? myshield : enemyshield).SetFloat("_Dissolve", 1);
         // Redraws both HP values so the reflected damage shows before Fight's own redraw four
         // seconds later.
         enemycardhp.text = mycardhp.text = "";

@@ -295,6 +295,11 @@ public class OpenPackageView : BaseView
 
     void OpenPopupPanel()
     {
+        // Like NextCard, recycling waits until the current card has finished animating.
+        if (blockInput)
+        {
+            return;
+        }
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         popup.SetActive(true);
         curRecycleCount = 1;
