@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
-using System.Text.RegularExpressions;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.RegularExpressions;
 
 public class SaveLoadManagerMethodBinary : ISaveLoadManagerMethod
 {
@@ -40,7 +40,7 @@ public class SaveLoadManagerBinder : SerializationBinder
 
     private void Allow(System.Type type)
     {
-        if (type == null || allowed.ContainsKey(TypeName(type.FullName)))
+        if (type == null || type.FullName == null || allowed.ContainsKey(TypeName(type.FullName)))
             return;
         allowed.Add(TypeName(type.FullName), type);
         if (type.IsArray)
