@@ -468,6 +468,7 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
             }
 
             string fileStr = request.downloadHandler.text.Replace("\r\n", ",");
+            request.Dispose();
             string[] allFiles = fileStr.Split(',');
             for (int i = 1; i < allFiles.Length; i++)
             {
@@ -481,6 +482,7 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
                     {
                         File.WriteAllBytes(Application.persistentDataPath + "/bundles/" + requaireCopyFile, request.downloadHandler.data);
                     }
+                    request.Dispose();
                 }
             }
         }
