@@ -74,14 +74,14 @@ public class BaseView : MonoBehaviour
         BaseViewAction action = (BaseViewAction)Activator.CreateInstance(type);
         action.ViewComponent = this;
         actions.Add(action);
-        Singleton<UINotify>.Get().AddObserver(action);
+        UINotify.Get().AddObserver(action);
     }
 
     private void RemoveActions()
     {
         for (int i = 0; i < actions.Count; i++)
         {
-            Singleton<UINotify>.Get().RemoveObserver(actions[i]);
+            UINotify.Get().RemoveObserver(actions[i]);
         }
         actions.Clear();
     }
@@ -151,7 +151,7 @@ public class BaseView : MonoBehaviour
         if (cache)
         {
             gameObject.SetActive(false);
-            SingletonMonoBehaviour<UIManager>.Get().CacheView(this);
+            UIManager.Get().CacheView(this);
         }
         else
         {

@@ -108,7 +108,7 @@ public class CardInventoryView : BaseView
         closebtn.onClick.AddListener(() =>
         {
             Destroy(true);
-            Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateRedPoint);
+            UINotify.Get().SendNotification(UIEvent.UpdateRedPoint);
         });
 
         detail = GetChild("detail", true);
@@ -135,7 +135,7 @@ public class CardInventoryView : BaseView
         popuprecyclebtn.onClick.AddListener(() => Recycle(1));
         popupadrecyclebtn = GetChildComponent<Button>("adrecyclebtn", recycle, true);
         // Recycle(2) is passed as the reward callback, so the doubled payout is paid from there.
-        popupadrecyclebtn.onClick.AddListener(() => SingletonMonoBehaviour<AdManager>.Get().PlayRewardVideo(() => Recycle(2)));
+        popupadrecyclebtn.onClick.AddListener(() => AdManager.Get().PlayRewardVideo(() => Recycle(2)));
         popupclosebtn = GetChildComponent<Button>("closebtn", recycle, true);
         popupclosebtn.onClick.AddListener(() => CloseRecyclePanel());
 
@@ -163,18 +163,18 @@ public class CardInventoryView : BaseView
         for (int i = 0; i < mycard.Length; i++)
         {
             // -1 marks an empty slot; its card object is hidden.
-            if (Singleton<DataManager>.Get().DinosaurCardSlot[i] == -1)
+            if (DataManager.Get().DinosaurCardSlot[i] == -1)
             {
                 mycardobj[i].SetActive(false);
                 continue;
             }
             mycardobj[i].SetActive(true);
-            mycard[i].sprite = Singleton<DataManager>.Get().DinosaurDatas[Singleton<DataManager>.Get().DinosaurCardSlot[i]].Card;
+            mycard[i].sprite = DataManager.Get().DinosaurDatas[DataManager.Get().DinosaurCardSlot[i]].Card;
 
-            var curAttack = Singleton<DataManager>.Get().GetDinosaurAttack(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-            var curDefense = Singleton<DataManager>.Get().GetDinosaurDefence(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-            var curSpeed = Singleton<DataManager>.Get().GetDinosaurSpeed(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-            var curHp = Singleton<DataManager>.Get().GetDinosaurHp(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
+            var curAttack = DataManager.Get().GetDinosaurAttack(DataManager.Get().DinosaurCardSlot[i]);
+            var curDefense = DataManager.Get().GetDinosaurDefence(DataManager.Get().DinosaurCardSlot[i]);
+            var curSpeed = DataManager.Get().GetDinosaurSpeed(DataManager.Get().DinosaurCardSlot[i]);
+            var curHp = DataManager.Get().GetDinosaurHp(DataManager.Get().DinosaurCardSlot[i]);
 
             var attack = curAttack.ToString();
             mycardatk[i].text = "";
@@ -209,9 +209,9 @@ public class CardInventoryView : BaseView
                 mycardhp[i].text += String.Format("<sprite={0}>", int.Parse(hp.Substring(j, 1) )+ 10);
             }
 
-            mycardcount[i].text = "x" + Singleton<DataManager>.Get().DinosaurCardCount[Singleton<DataManager>.Get().DinosaurCardSlot[i]];
+            mycardcount[i].text = "x" + DataManager.Get().DinosaurCardCount[DataManager.Get().DinosaurCardSlot[i]];
             // Fury mode is shown at 10 or more copies, the same threshold as the detail text.
-            mycardfurymode[i].SetActive(Singleton<DataManager>.Get().DinosaurCardCount[Singleton<DataManager>.Get().DinosaurCardSlot[i]] >= 10);
+            mycardfurymode[i].SetActive(DataManager.Get().DinosaurCardCount[DataManager.Get().DinosaurCardSlot[i]] >= 10);
         }
 
         if (requaireRefreshUI)
@@ -220,20 +220,20 @@ public class CardInventoryView : BaseView
             // Items are added from the highest card index down, so list position is the reverse of
             // card index. Recycle depends on this order. The grid is built only once per view
             // creation; later OnInit calls only refresh counts and states.
-            for (int i = Singleton<DataManager>.Get().DinosaurCardCount.Length - 1; i >= 0; i--)
+            for (int i = DataManager.Get().DinosaurCardCount.Length - 1; i >= 0; i--)
             {
-                var item = SingletonMonoBehaviour<UIManager>.Get().CreateView<CardItemView>(UI_Type_Enum.E_CardItem);
-                item.transform.AddChild_ClearAll(cardroot, !Singleton<DataManager>.Get().DinosaurCardSlot.Contains(i));
+                var item = UIManager.Get().CreateView<CardItemView>(UI_Type_Enum.E_CardItem);
+                item.transform.AddChild_ClearAll(cardroot, !DataManager.Get().DinosaurCardSlot.Contains(i));
                 item.InitUI(slotIndex, i, false, OpenDetailPopup);
                 allCardItems.Add(item);
             }
         }
-        else if (Singleton<DataManager>.Get().RefreshCardInventoryViewSwitchPopup)
+        else if (DataManager.Get().RefreshCardInventoryViewSwitchPopup)
         {
             // The shared flag is copied into requaireRefresh so the next OpenSwitchPopup rebuilds
             // its list. It is then cleared so it is handled only once.
-            requaireRefresh = Singleton<DataManager>.Get().RefreshCardInventoryViewSwitchPopup;
-            Singleton<DataManager>.Get().RefreshCardInventoryViewSwitchPopup = false;
+            requaireRefresh = DataManager.Get().RefreshCardInventoryViewSwitchPopup;
+            DataManager.Get().RefreshCardInventoryViewSwitchPopup = false;
             for (int i = 0; i < allCardItems.Count; i++)
             {
                 allCardItems[i].UpdateCount();
@@ -242,15 +242,15 @@ public class CardInventoryView : BaseView
         }
 
         // The native ad is shown only once the guide index reaches 20.
-        if (Singleton<DataManager>.Get().GuideIndex >= 20)
+        if (DataManager.Get().GuideIndex >= 20)
         {
-            SingletonMonoBehaviour<AdManager>.Get().PlayNative();
+            AdManager.Get().PlayNative();
         }
     }
 
     private void OpenSwitchPopup(int slotIndex)
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         switchpopup.SetActive(true);
         // The popup list is rebuilt only for a different slot or after a change. Reopening the
         // same slot keeps its items and scroll position.
@@ -268,19 +268,19 @@ public class CardInventoryView : BaseView
             cardItems.Clear();
             switchpopuproot.localPosition = Vector3.zero;
 
-            var curCardIndex = Singleton<DataManager>.Get().DinosaurCardSlot[slotIndex];
+            var curCardIndex = DataManager.Get().DinosaurCardSlot[slotIndex];
 
-            var curAttack = Singleton<DataManager>.Get().GetDinosaurAttack(curCardIndex);
-            var curDefense = Singleton<DataManager>.Get().GetDinosaurDefence(curCardIndex);
-            var curSpeed = Singleton<DataManager>.Get().GetDinosaurSpeed(curCardIndex);
-            var curHp = Singleton<DataManager>.Get().GetDinosaurHp(curCardIndex);
-            for (int i = Singleton<DataManager>.Get().DinosaurCardCount.Length - 1; i >= 0; i--)
+            var curAttack = DataManager.Get().GetDinosaurAttack(curCardIndex);
+            var curDefense = DataManager.Get().GetDinosaurDefence(curCardIndex);
+            var curSpeed = DataManager.Get().GetDinosaurSpeed(curCardIndex);
+            var curHp = DataManager.Get().GetDinosaurHp(curCardIndex);
+            for (int i = DataManager.Get().DinosaurCardCount.Length - 1; i >= 0; i--)
             {
                 // Cards with zero copies and the card already in this slot are left out. The
                 // current card's stats are passed in for comparison.
-                if (Singleton<DataManager>.Get().DinosaurCardCount[i] != 0 && curCardIndex != i)
+                if (DataManager.Get().DinosaurCardCount[i] != 0 && curCardIndex != i)
                 {
-                    var item = SingletonMonoBehaviour<UIManager>.Get().CreateView<CardItemView>(UI_Type_Enum.E_CardItem);
+                    var item = UIManager.Get().CreateView<CardItemView>(UI_Type_Enum.E_CardItem);
                     item.transform.AddChild_ClearAll(switchpopuproot);
                     // Candidates are added in descending card index, so cardItems[0] is the
                     // highest owned index. The guide steps select items by this position.
@@ -293,7 +293,7 @@ public class CardInventoryView : BaseView
 
     private void CloseSwitchPopup()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         switchpopup.SetActive(false);
     }
 
@@ -305,15 +305,15 @@ public class CardInventoryView : BaseView
         // All three slots are redrawn, not only the one that was swapped.
         for (int i = 0; i < mycard.Length; i++)
         {
-            if (Singleton<DataManager>.Get().DinosaurCardSlot[i] != -1)
+            if (DataManager.Get().DinosaurCardSlot[i] != -1)
             {
                 mycardobj[i].SetActive(true);
-                mycard[i].sprite = Singleton<DataManager>.Get().DinosaurDatas[Singleton<DataManager>.Get().DinosaurCardSlot[i]].Card;
+                mycard[i].sprite = DataManager.Get().DinosaurDatas[DataManager.Get().DinosaurCardSlot[i]].Card;
 
-                var curAttack = Singleton<DataManager>.Get().GetDinosaurAttack(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-                var curDefense = Singleton<DataManager>.Get().GetDinosaurDefence(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-                var curSpeed = Singleton<DataManager>.Get().GetDinosaurSpeed(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-                var curHp = Singleton<DataManager>.Get().GetDinosaurHp(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
+                var curAttack = DataManager.Get().GetDinosaurAttack(DataManager.Get().DinosaurCardSlot[i]);
+                var curDefense = DataManager.Get().GetDinosaurDefence(DataManager.Get().DinosaurCardSlot[i]);
+                var curSpeed = DataManager.Get().GetDinosaurSpeed(DataManager.Get().DinosaurCardSlot[i]);
+                var curHp = DataManager.Get().GetDinosaurHp(DataManager.Get().DinosaurCardSlot[i]);
 
                 var attack = curAttack.ToString();
                 mycardatk[i].text = "";
@@ -343,8 +343,8 @@ public class CardInventoryView : BaseView
                     mycardhp[i].text += String.Format("<sprite={0}>", int.Parse(hp.Substring(j, 1)) + 10);
                 }
 
-                mycardcount[i].text = "x" + Singleton<DataManager>.Get().DinosaurCardCount[Singleton<DataManager>.Get().DinosaurCardSlot[i]];
-                mycardfurymode[i].SetActive(Singleton<DataManager>.Get().DinosaurCardCount[Singleton<DataManager>.Get().DinosaurCardSlot[i]] >= 10);
+                mycardcount[i].text = "x" + DataManager.Get().DinosaurCardCount[DataManager.Get().DinosaurCardSlot[i]];
+                mycardfurymode[i].SetActive(DataManager.Get().DinosaurCardCount[DataManager.Get().DinosaurCardSlot[i]] >= 10);
             }
         }
         for (int i = 0; i < allCardItems.Count; i++)
@@ -355,7 +355,7 @@ public class CardInventoryView : BaseView
 
     private void FilterCard(int quality)
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         // Pressing the active filter again does nothing and keeps the scroll position.
         if (curQuality == quality)
         {
@@ -365,7 +365,7 @@ public class CardInventoryView : BaseView
         // The previous filter background gets the disabled material, and null restores the default
         // for the new one. curQuality starts at 0, so filter 0 is active at first. quality must be
         // below 9.
-        filterbtnbg[curQuality].material = SingletonMonoBehaviour<UIManager>.Get().UIData.Mat_UI_DisableState;
+        filterbtnbg[curQuality].material = UIManager.Get().UIData.Mat_UI_DisableState;
         curQuality = quality;
         filterbtnbg[curQuality].material = null;
 
@@ -380,21 +380,21 @@ public class CardInventoryView : BaseView
 
     public void OpenDetailPopup(int cardIndex)
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         detail.SetActive(true);
         selectCardIndex = cardIndex;
-        curCardCount = Singleton<DataManager>.Get().DinosaurCardCount[cardIndex];
+        curCardCount = DataManager.Get().DinosaurCardCount[cardIndex];
         // At 10 or more copies only the count is shown. Below that, the gap to fury mode is added,
         // so 7 copies show 3 more needed.
         count.text = curCardCount >= 10 ? string.Format("当前卡牌数量：{0}张。", curCardCount) : string.Format("当前卡牌数量：{0}张，距离狂暴模式还差{1}张。", curCardCount, 10 - curCardCount);
-        card.sprite = Singleton<DataManager>.Get().DinosaurDatas[cardIndex].Card;
+        card.sprite = DataManager.Get().DinosaurDatas[cardIndex].Card;
 
         // The detail popup uses the Original stat getters, while the equipped slots use the plain
         // getters.
-        var curAttack = Singleton<DataManager>.Get().GetOriginalDinosaurAttack(cardIndex);
-        var curDefense = Singleton<DataManager>.Get().GetOriginalDinosaurDefence(cardIndex);
-        var curSpeed = Singleton<DataManager>.Get().GetOriginalDinosaurSpeed(cardIndex);
-        var curHp = Singleton<DataManager>.Get().GetOriginalDinosaurHp(cardIndex);
+        var curAttack = DataManager.Get().GetOriginalDinosaurAttack(cardIndex);
+        var curDefense = DataManager.Get().GetOriginalDinosaurDefence(cardIndex);
+        var curSpeed = DataManager.Get().GetOriginalDinosaurSpeed(cardIndex);
+        var curHp = DataManager.Get().GetOriginalDinosaurHp(cardIndex);
 
         var attack = curAttack.ToString();
         detailatk.text = "";
@@ -427,33 +427,33 @@ public class CardInventoryView : BaseView
 
     private void CloseDetailPopup()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         detail.SetActive(false);
     }
 
     private void OpenRecyclePanel()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         CloseDetailPopup();
         recycle.SetActive(true);
         // The panel always opens with one card selected, so the price shown is the unit price.
         curRecycleCount = 1;
         cardcount.text = curCardCount + "张";
         // QualityNumber starts at 1 and the price table at 0, so quality 1 reads entry 0.
-        curCardPrice = Singleton<DataManager>.Get().DinosaurRecyclePrice[Singleton<DataManager>.Get().DinosaurDatas[selectCardIndex].QualityNumber - 1];
+        curCardPrice = DataManager.Get().DinosaurRecyclePrice[DataManager.Get().DinosaurDatas[selectCardIndex].QualityNumber - 1];
         cardprice.text = curCardPrice.ToString("N0");
         recyclecount.text = curRecycleCount.ToString();
     }
 
     private void CloseRecyclePanel()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         recycle.SetActive(false);
     }
 
     private void ModifyRecycleCount(int number)
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         // Keeps the sell count between 1 and the number of copies owned.
         if ((number == -1 && curRecycleCount == 1) || (number == 1 && curRecycleCount == curCardCount))
         {
@@ -461,37 +461,37 @@ public class CardInventoryView : BaseView
         }
         curRecycleCount += number;
         // The total is unit price times count; with a unit price of 200 and 3 cards, 600.
-        curCardPrice = Singleton<DataManager>.Get().DinosaurRecyclePrice[Singleton<DataManager>.Get().DinosaurDatas[selectCardIndex].QualityNumber - 1] * curRecycleCount;
+        curCardPrice = DataManager.Get().DinosaurRecyclePrice[DataManager.Get().DinosaurDatas[selectCardIndex].QualityNumber - 1] * curRecycleCount;
         cardprice.text = curCardPrice.ToString("N0");
         recyclecount.text = curRecycleCount.ToString();
     }
 
     private void Recycle(int times)
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         CloseRecyclePanel();
         // times is 1 for a plain sale and 2 from the rewarded video callback, so 600 coins become
         // 1200. Coins are saved before the card count changes.
-        Singleton<DataManager>.Get().Coin += curCardPrice * times;
-        ES3.Save(nameof(DataManager.Coin), Singleton<DataManager>.Get().Coin);
-        Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateCoin);
+        DataManager.Get().Coin += curCardPrice * times;
+        ES3.Save(nameof(DataManager.Coin), DataManager.Get().Coin);
+        UINotify.Get().SendNotification(UIEvent.UpdateCoin);
         // curCardCount is not updated here; OpenDetailPopup reads it again from DataManager next
         // time.
-        Singleton<DataManager>.Get().DinosaurCardCount[selectCardIndex] -= curRecycleCount;
-        ES3.Save(nameof(DataManager.DinosaurCardCount), Singleton<DataManager>.Get().DinosaurCardCount);
+        DataManager.Get().DinosaurCardCount[selectCardIndex] -= curRecycleCount;
+        ES3.Save(nameof(DataManager.DinosaurCardCount), DataManager.Get().DinosaurCardCount);
         requaireRefresh = true;
         // allCardItems was filled in descending card index, so card i sits at position Length - 1
         // - i. The constant 79 gives that position only when DinosaurCardCount has exactly 80
         // entries.
         allCardItems[79 - selectCardIndex].UpdateCount();
-        Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateCard);
+        UINotify.Get().SendNotification(UIEvent.UpdateCard);
     }
 
     public void OnGuideNotifycation()
     {
         // Steps 7–12 alternate between opening a slot popup and selecting a candidate. Each
         // selection relies on the popup opened in the step before. Step 13 closes the view.
-        switch (Singleton<DataManager>.Get().GuideIndex)
+        switch (DataManager.Get().GuideIndex)
         {
             case 7:
                 OpenSwitchPopup(0);

@@ -35,7 +35,7 @@ public class FxManager : Singleton<FxManager>
             Debug.LogError("FxManager: fx is null");
             return null;
         }
-        GameObject go = Object.Instantiate(fx, SingletonMonoBehaviour<UIManager>.Get().Root);
+        GameObject go = Object.Instantiate(fx, UIManager.Get().Root);
         go.transform.SetAsLastSibling();
         Object.Destroy(go, fxLifeTime);
         return go;

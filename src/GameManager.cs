@@ -36,15 +36,15 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
     private void Start()
     {
-        Singleton<DataManager>.Get().Start();
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Loading);
-        Singleton<LoadingManager>.Get().LoadNextScene(Scenes.Loading);
+        DataManager.Get().Start();
+        UIManager.Get().CreateView(UI_Type_Enum.E_Loading);
+        LoadingManager.Get().LoadNextScene(Scenes.Loading);
     }
 
     private void OnApplicationQuit()
     {
         // 累计在线时长
-        Singleton<DataManager>.Get().OnlineTotalTime += (int)Time.realtimeSinceStartup;
-        ES3.Save("OnlineTotalTime", Singleton<DataManager>.Get().OnlineTotalTime);
+        DataManager.Get().OnlineTotalTime += (int)Time.realtimeSinceStartup;
+        ES3.Save("OnlineTotalTime", DataManager.Get().OnlineTotalTime);
     }
 }

@@ -49,12 +49,12 @@ public class GuideView : BaseView
 
     protected override void OnInit()
     {
-        SingletonMonoBehaviour<GameManager>.Get().IsGuiding = true;
+        GameManager.Get().IsGuiding = true;
         // Shows the panel for the step saved in DataManager, so a restarted guide resumes where it
         // stopped.
-        transform.GetChild(Singleton<DataManager>.Get().GuideIndex + 1).gameObject.SetActive(true);
+        transform.GetChild(DataManager.Get().GuideIndex + 1).gameObject.SetActive(true);
         // The mask is lifted only for step 20, matching the toggles in cases 19 and 20 below.
-        guidemask.SetActive(Singleton<DataManager>.Get().GuideIndex != 20);
+        guidemask.SetActive(DataManager.Get().GuideIndex != 20);
     }
 
     public override void ShowView()
@@ -72,7 +72,7 @@ public class GuideView : BaseView
     public override void CloseView()
     {
         base.CloseView();
-        SingletonMonoBehaviour<GameManager>.Get().IsGuiding = false;
+        GameManager.Get().IsGuiding = false;
     }
 
     /// <summary>
@@ -80,9 +80,9 @@ public class GuideView : BaseView
     /// </summary>
     private void GuideNextStep()
     {
-        transform.GetChild(Singleton<DataManager>.Get().GuideIndex + 1).gameObject.SetActive(false);
+        transform.GetChild(DataManager.Get().GuideIndex + 1).gameObject.SetActive(false);
         // Most steps just notify other views. Steps 6, 14 and 20 open a screen instead.
-        switch (Singleton<DataManager>.Get().GuideIndex)
+        switch (DataManager.Get().GuideIndex)
         {
             case 0:
             case 1:
@@ -102,37 +102,37 @@ public class GuideView : BaseView
             case 18:
             case 21:
             case 22:
-                Singleton<UINotify>.Get().SendNotification(UIEvent.OnGuideNotifycation);
+                UINotify.Get().SendNotification(UIEvent.OnGuideNotifycation);
                 break;
             case 6:
-                SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_CardInventory);
+                UIManager.Get().CreateView(UI_Type_Enum.E_CardInventory);
                 break;
             case 14:
-                SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Map);
+                UIManager.Get().CreateView(UI_Type_Enum.E_Map);
                 break;
             // Step 19 drops the mask so step 20 can be used freely, and step 20 puts it back
             // before the battle opens.
             case 19:
                 guidemask.SetActive(false);
-                Singleton<UINotify>.Get().SendNotification(UIEvent.OnGuideNotifycation);
+                UINotify.Get().SendNotification(UIEvent.OnGuideNotifycation);
                 break;
             case 20:
                 guidemask.SetActive(true);
-                SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Battle);
+                UIManager.Get().CreateView(UI_Type_Enum.E_Battle);
                 break;
             case 23:
-                Singleton<UINotify>.Get().SendNotification(UIEvent.OnGuideNotifycation);
+                UINotify.Get().SendNotification(UIEvent.OnGuideNotifycation);
                 Destroy(gameObject, true);          
                 break;
         }
         // The step is saved right away, so quitting mid-guide resumes at the next step.
-        Singleton<DataManager>.Get().GuideIndex += 1;
-        ES3.Save("GuideIndex", Singleton<DataManager>.Get().GuideIndex);
+        DataManager.Get().GuideIndex += 1;
+        ES3.Save("GuideIndex", DataManager.Get().GuideIndex);
 
         // Steps 4 and 18 are not shown here because OnGuideNotifycationDelay shows them after a
         // delay. Index 24 means the guide is over, and there is no step panel at child 25.
-        if (Singleton<DataManager>.Get().GuideIndex != 4&& Singleton<DataManager>.Get().GuideIndex != 18&& Singleton<DataManager>.Get().GuideIndex!= 24)
-            transform.GetChild(Singleton<DataManager>.Get().GuideIndex + 1).gameObject.SetActive(true);
+        if (DataManager.Get().GuideIndex != 4&& DataManager.Get().GuideIndex != 18&& DataManager.Get().GuideIndex!= 24)
+            transform.GetChild(DataManager.Get().GuideIndex + 1).gameObject.SetActive(true);
     }
 
     /// <summary>
@@ -140,7 +140,7 @@ public class GuideView : BaseView
     /// </summary>
     public void OnGuideNotifycation()
     {
-        switch (Singleton<DataManager>.Get().GuideIndex)
+        switch (DataManager.Get().GuideIndex)
         {
             case 2:
                 transform.GetChild(3).gameObject.SetActive(false);
@@ -160,13 +160,13 @@ public class GuideView : BaseView
         yield return new WaitForSeconds(delayTime);
         // GuideIndex is read again after the wait, so if it changed during the delay, a different
         // branch runs or none does.
-        switch (Singleton<DataManager>.Get().GuideIndex)
+        switch (DataManager.Get().GuideIndex)
         {
             case 2:
                 transform.GetChild(4).gameObject.SetActive(true);
                 // Step 2 has no button, so this delay is the only place its index moves forward.
-                Singleton<DataManager>.Get().GuideIndex += 1;
-                ES3.Save("GuideIndex", Singleton<DataManager>.Get().GuideIndex);
+                DataManager.Get().GuideIndex += 1;
+                ES3.Save("GuideIndex", DataManager.Get().GuideIndex);
                 break;
             case 4:
                 transform.GetChild(5).gameObject.SetActive(true);

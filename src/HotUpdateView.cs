@@ -19,15 +19,15 @@ public class HotUpdateView : BaseView
 
     private void Update()
     {
-        if (SingletonMonoBehaviour<HotUpdate>.Get().addProgressArray == null || SingletonMonoBehaviour<HotUpdate>.Get().addProgressArray.Length == 0)
+        if (HotUpdate.Get().addProgressArray == null || HotUpdate.Get().addProgressArray.Length == 0)
             return;
         float sum = 0;
-        for (int i = 0; i < SingletonMonoBehaviour<HotUpdate>.Get().addProgressArray.Length; i++)
+        for (int i = 0; i < HotUpdate.Get().addProgressArray.Length; i++)
         {
-            sum += SingletonMonoBehaviour<HotUpdate>.Get().addProgressArray[i];
+            sum += HotUpdate.Get().addProgressArray[i];
         }
         // Fraction of the whole download: parts 40, 30 and 0 against a total of 200 give 0.35.
-        float value = sum / SingletonMonoBehaviour<HotUpdate>.Get().totalProgress;
+        float value = sum / HotUpdate.Get().totalProgress;
         if (loading.value <= value)
             loading.value = value;//进度条只做正向变化
     }

@@ -49,7 +49,7 @@ public class LoadingView : BaseView
     private IEnumerator PreLoad()
     {
         yield return new WaitForEndOfFrame();
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_Battle, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_Battle, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.0625f;
         List<BaseView> views = new List<BaseView>();
@@ -57,7 +57,7 @@ public class LoadingView : BaseView
         // reused for the map items below.
         for (int i = 0; i < 160; i++)
         {
-            views.Add(SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_CardItem, false));
+            views.Add(UIManager.Get().PreCreateView(UI_Type_Enum.E_CardItem, false));
         }          
         for (int i = 0; i < 160; i++)
         {
@@ -65,19 +65,19 @@ public class LoadingView : BaseView
         }
         yield return new WaitForEndOfFrame();
         targetValue = 0.125f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_CardInventory, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_CardInventory, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.1875f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_CardPackage, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_CardPackage, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.25f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_DailyReward, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_DailyReward, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.3125f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_Game, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_Game, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.375f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_Lottery, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_Lottery, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.4375f;
         views.Clear();
@@ -85,7 +85,7 @@ public class LoadingView : BaseView
         // stage.
         for (int i = 0; i < 150; i++)
         {
-            views.Add(SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_MapItem, false));
+            views.Add(UIManager.Get().PreCreateView(UI_Type_Enum.E_MapItem, false));
         }
         for (int i = 0; i < 150; i++)
         {
@@ -93,28 +93,28 @@ public class LoadingView : BaseView
         }
         yield return new WaitForEndOfFrame();
         targetValue = 0.5f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_Map, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_Map, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.5625f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_Menu, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_Menu, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.625f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_OpenPackage, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_OpenPackage, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.6875f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_Prepare, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_Prepare, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.75f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_SignIn, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_SignIn, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.8125f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_Store, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_Store, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.875f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_TimeLimitedGift, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_TimeLimitedGift, true);
         yield return new WaitForEndOfFrame();
         targetValue = 0.9375f;
-        SingletonMonoBehaviour<UIManager>.Get().PreCreateView(UI_Type_Enum.E_TimeLimitedPackage, true);
+        UIManager.Get().PreCreateView(UI_Type_Enum.E_TimeLimitedPackage, true);
         yield return new WaitForEndOfFrame();
         targetValue = 1f;
         yield break;
@@ -125,8 +125,8 @@ public class LoadingView : BaseView
     /// </summary>
     private void OnPreLoadFinished()
     {
-        Singleton<LoadingManager>.Get().LoadNextScene( "scene_menu");
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Menu);
+        LoadingManager.Get().LoadNextScene( "scene_menu");
+        UIManager.Get().CreateView(UI_Type_Enum.E_Menu);
         Destroy(gameObject, true);
     }
 }

@@ -42,7 +42,7 @@ public class LotteryView : BaseView
             if (isDrawing)
                 return;
             Destroy(true, true);
-            Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateRedPoint);
+            UINotify.Get().SendNotification(UIEvent.UpdateRedPoint);
         });
 
         drawbtn = this.GetChildComponent<Button>("root/drawbtn", false);
@@ -118,17 +118,17 @@ public class LotteryView : BaseView
     {
         // Resets whenever the saved day-of-year differs from today's. This gives 10 spins, the
         // first of them free.
-        if (Singleton<DataManager>.Get().LotteryTime != System.DateTime.Now.DayOfYear)
+        if (DataManager.Get().LotteryTime != System.DateTime.Now.DayOfYear)
         {
-            Singleton<DataManager>.Get().LotteryTime = System.DateTime.Now.DayOfYear;
-            ES3.Save("LotteryTime", Singleton<DataManager>.Get().LotteryTime);
-            Singleton<DataManager>.Get().LotteryTimes = 10;
-            ES3.Save("LotteryTimes", Singleton<DataManager>.Get().LotteryTimes);
-            Singleton<DataManager>.Get().FreeLottery = true;
-            ES3.Save("FreeLottery", Singleton<DataManager>.Get().FreeLottery);
+            DataManager.Get().LotteryTime = System.DateTime.Now.DayOfYear;
+            ES3.Save("LotteryTime", DataManager.Get().LotteryTime);
+            DataManager.Get().LotteryTimes = 10;
+            ES3.Save("LotteryTimes", DataManager.Get().LotteryTimes);
+            DataManager.Get().FreeLottery = true;
+            ES3.Save("FreeLottery", DataManager.Get().FreeLottery);
         }
-        times.text = Singleton<DataManager>.Get().LotteryTimes + "/10";
-        adicon.SetActive(!Singleton<DataManager>.Get().FreeLottery);
+        times.text = DataManager.Get().LotteryTimes + "/10";
+        adicon.SetActive(!DataManager.Get().FreeLottery);
     }
 
     /// <summary>
@@ -136,34 +136,34 @@ public class LotteryView : BaseView
     /// </summary>
     private void Draw()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click, false);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         if (isDrawing)
             return;
         // With no spins left, the click still plays its sound but does nothing.
-        if (Singleton<DataManager>.Get().LotteryTimes <= 0)
+        if (DataManager.Get().LotteryTimes <= 0)
             return;
         //随机奖励
         float randomValue = Random.Range(0f, 1f);
-        for (int i = 0; i < Singleton<DataManager>.Get().LotteryRatio.Length; i++)
+        for (int i = 0; i < DataManager.Get().LotteryRatio.Length; i++)
         {
-            if (randomValue < Singleton<DataManager>.Get().LotteryRatio[i])
+            if (randomValue < DataManager.Get().LotteryRatio[i])
             {
                 rewardIndex = i;
                 break;
             }
         }
-        if (Singleton<DataManager>.Get().FreeLottery)//首次抽奖免费
+        if (DataManager.Get().FreeLottery)//首次抽奖免费
         {
             // The free flag is cleared and saved before the spin starts, so the free spin cannot
             // be reused.
-            Singleton<DataManager>.Get().FreeLottery = false;
-            ES3.Save("FreeLottery", Singleton<DataManager>.Get().FreeLottery);
+            DataManager.Get().FreeLottery = false;
+            ES3.Save("FreeLottery", DataManager.Get().FreeLottery);
             OnDrawStarted();
         }
         else
         {
             // On the ad path, the spin is started and counted only when the ad callback fires.
-            SingletonMonoBehaviour<AdManager>.Get().PlayRewardVideo(() => OnDrawStarted());
+            AdManager.Get().PlayRewardVideo(() => OnDrawStarted());
         }
     }
 
@@ -172,9 +172,9 @@ public class LotteryView : BaseView
     /// </summary>
     private void OnDrawStarted()
     {
-        Singleton<DataManager>.Get().LotteryTimes -= 1;
-        ES3.Save("LotteryTimes", Singleton<DataManager>.Get().LotteryTimes);
-        times.text = Singleton<DataManager>.Get().LotteryTimes + "/10";
+        DataManager.Get().LotteryTimes -= 1;
+        ES3.Save("LotteryTimes", DataManager.Get().LotteryTimes);
+        times.text = DataManager.Get().LotteryTimes + "/10";
         for (int i = 0; i < reward.childCount; i++)
         {
             reward.GetChild(i).gameObject.SetActive(false);
@@ -201,14 +201,14 @@ public class LotteryView : BaseView
         //发放奖励
         if (rewardIndex == 0 || rewardIndex == 2 || rewardIndex == 4 || rewardIndex == 6)//卡包奖励
         {
-            BaseView view = SingletonMonoBehaviour<UIManager>.Get().CreateView<BaseView>(UI_Type_Enum.E_OpenPackage);
+            BaseView view = UIManager.Get().CreateView<BaseView>(UI_Type_Enum.E_OpenPackage);
            
-            Singleton<UINotify>.Get().SendNotification(UIEvent.OpenPackage, packageIndex[rewardIndex / 2], Singleton<DataManager>.Get().GetCardPackageReward(packageIndex[rewardIndex / 2]));
+            UINotify.Get().SendNotification(UIEvent.OpenPackage, packageIndex[rewardIndex / 2], DataManager.Get().GetCardPackageReward(packageIndex[rewardIndex / 2]));
             view.OnCloseAction = () =>
             {
             };
             //刷新卡组
-            Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateCard);
+            UINotify.Get().SendNotification(UIEvent.UpdateCard);
         }
         else//其他奖励
         {
@@ -234,12 +234,12 @@ public class LotteryView : BaseView
                     coin = 200;
                     break;
             }
-            Singleton<DataManager>.Get().Coin += coin;
-            ES3.Save("Coin", Singleton<DataManager>.Get().Coin);
-            Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateCoin);
-            Singleton<FxManager>.Get().SpawnFx(SingletonMonoBehaviour<UIManager>.Get().UIData.Fx_Reward);
+            DataManager.Get().Coin += coin;
+            ES3.Save("Coin", DataManager.Get().Coin);
+            UINotify.Get().SendNotification(UIEvent.UpdateCoin);
+            FxManager.Get().SpawnFx(UIManager.Get().UIData.Fx_Reward);
         }
-        adicon.SetActive(!Singleton<DataManager>.Get().FreeLottery);
+        adicon.SetActive(!DataManager.Get().FreeLottery);
         for (int i = 0; i < reward.childCount; i++)
         {
             // The reward children are ordered by prize slot, so only the won prize is shown.

@@ -66,37 +66,37 @@ public class MapItemView : BaseView
         line.gameObject.SetActive(index != 149);
         // The line is greyed from the current stage onward, while the background below is greyed
         // only past the current stage.
-        line.material = index >= Singleton<DataManager>.Get().MapIndex ? SingletonMonoBehaviour<UIManager>.Get().UIData.Mat_UI_DisableState : null;
+        line.material = index >= DataManager.Get().MapIndex ? UIManager.Get().UIData.Mat_UI_DisableState : null;
         // The angle alternates −130/−50 so the line points to the next stage on the opposite side.
         line.transform.localEulerAngles = index % 2 == 0 ? Vector3.forward * -130f : Vector3.forward * -50;
 
         // Only the current stage shows the marker and spins its effect.
-        select.SetActive(index == Singleton<DataManager>.Get().MapIndex);
-        if (index == Singleton<DataManager>.Get().MapIndex)
+        select.SetActive(index == DataManager.Get().MapIndex);
+        if (index == DataManager.Get().MapIndex)
         {
             selectfx.DORotate(Vector3.forward * -360, 30, RotateMode.FastBeyond360).SetLoops(-1, LoopType.Restart).SetEase(Ease.Linear);
             selectmark.DOLocalMoveY(320, 0.5f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutQuad);
             
         }
-        selectbtn.interactable = index == Singleton<DataManager>.Get().MapIndex;
-        bg.material = index > Singleton<DataManager>.Get().MapIndex ? SingletonMonoBehaviour<UIManager>.Get().UIData.Mat_UI_DisableState : null;
-        pass.SetActive(index < Singleton<DataManager>.Get().MapIndex);
-        lockobj.SetActive(index > Singleton<DataManager>.Get().MapIndex);
+        selectbtn.interactable = index == DataManager.Get().MapIndex;
+        bg.material = index > DataManager.Get().MapIndex ? UIManager.Get().UIData.Mat_UI_DisableState : null;
+        pass.SetActive(index < DataManager.Get().MapIndex);
+        lockobj.SetActive(index > DataManager.Get().MapIndex);
         num.text = (index + 1).ToString();
-        num.color = index < Singleton<DataManager>.Get().MapIndex ? UIConstants.Color_Map_Pass : index == Singleton<DataManager>.Get().MapIndex ? UIConstants.Color_Map_Current : UIConstants.Color_Map_Lock;
-        mapname.text = Singleton<DataManager>.Get().MapDatas[index].Name;
+        num.color = index < DataManager.Get().MapIndex ? UIConstants.Color_Map_Pass : index == DataManager.Get().MapIndex ? UIConstants.Color_Map_Current : UIConstants.Color_Map_Lock;
+        mapname.text = DataManager.Get().MapDatas[index].Name;
         // RewardCardId 0 means the stage gives no card. Ids are 1-based, so DinosaurDatas is
         // indexed with id − 1.
-        if (Singleton<DataManager>.Get().MapDatas[index].RewardCardId != 0)
+        if (DataManager.Get().MapDatas[index].RewardCardId != 0)
         {
             reward.SetActive(true);
             // The reward card sits on the stage's own side, at ±265.
             reward.transform.localPosition = new Vector3(265 * (index % 2 == 0 ? -1 : 1), 150);
-            cardicon.sprite = Singleton<DataManager>.Get().DinosaurDatas[Singleton<DataManager>.Get().MapDatas[index].RewardCardId - 1].Card;
-            int attack = Singleton<DataManager>.Get().GetOriginalDinosaurAttack(Singleton<DataManager>.Get().MapDatas[index].RewardCardId - 1);
-            int defence = Singleton<DataManager>.Get().GetOriginalDinosaurDefence(Singleton<DataManager>.Get().MapDatas[index].RewardCardId - 1);
-            int speed = Singleton<DataManager>.Get().GetOriginalDinosaurSpeed(Singleton<DataManager>.Get().MapDatas[index].RewardCardId - 1);
-            int hp = Singleton<DataManager>.Get().GetOriginalDinosaurHp(Singleton<DataManager>.Get().MapDatas[index].RewardCardId - 1);
+            cardicon.sprite = DataManager.Get().DinosaurDatas[DataManager.Get().MapDatas[index].RewardCardId - 1].Card;
+            int attack = DataManager.Get().GetOriginalDinosaurAttack(DataManager.Get().MapDatas[index].RewardCardId - 1);
+            int defence = DataManager.Get().GetOriginalDinosaurDefence(DataManager.Get().MapDatas[index].RewardCardId - 1);
+            int speed = DataManager.Get().GetOriginalDinosaurSpeed(DataManager.Get().MapDatas[index].RewardCardId - 1);
+            int hp = DataManager.Get().GetOriginalDinosaurHp(DataManager.Get().MapDatas[index].RewardCardId - 1);
 
             // Each digit becomes a TMP sprite tag, so an attack of 125 becomes
             // <sprite=1><sprite=2><sprite=5>.
@@ -126,8 +126,8 @@ public class MapItemView : BaseView
                 // <sprite=13><sprite=14>.
                 cardhp.text += string.Format("<sprite={0}>", int.Parse(hpStr.Substring(i, 1)) + 10);;
             }
-            cardquality.text = Singleton<DataManager>.Get().DinosaurDatas[Singleton<DataManager>.Get().MapDatas[index].RewardCardId - 1].Quality + "卡";
-            cardname.text = Singleton<DataManager>.Get().DinosaurDatas[Singleton<DataManager>.Get().MapDatas[index].RewardCardId - 1].Name;
+            cardquality.text = DataManager.Get().DinosaurDatas[DataManager.Get().MapDatas[index].RewardCardId - 1].Quality + "卡";
+            cardname.text = DataManager.Get().DinosaurDatas[DataManager.Get().MapDatas[index].RewardCardId - 1].Name;
         }
     }
 
@@ -136,18 +136,18 @@ public class MapItemView : BaseView
     /// </summary>
     public void Select()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click, false);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
 
         // Uses MapIndex rather than this.index. Only the current stage's button is interactable,
         // so the two match.
-        SingletonMonoBehaviour<GameManager>.Get().GameMode = GameMode.GameMode_Map;
-        SingletonMonoBehaviour<GameManager>.Get().EnemyReward = Singleton<DataManager>.Get().GetMapReward();
-        SingletonMonoBehaviour<GameManager>.Get().EnemyCardId = Singleton<DataManager>.Get().MapDatas[Singleton<DataManager>.Get().MapIndex].CardId;
-        SingletonMonoBehaviour<GameManager>.Get().EnemyCardCount = Singleton<DataManager>.Get().MapDatas[Singleton<DataManager>.Get().MapIndex].CardCount;
-        SingletonMonoBehaviour<GameManager>.Get().EnemyPower= Singleton<DataManager>.Get().GetEnemyPower();
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Prepare);
+        GameManager.Get().GameMode = GameMode.GameMode_Map;
+        GameManager.Get().EnemyReward = DataManager.Get().GetMapReward();
+        GameManager.Get().EnemyCardId = DataManager.Get().MapDatas[DataManager.Get().MapIndex].CardId;
+        GameManager.Get().EnemyCardCount = DataManager.Get().MapDatas[DataManager.Get().MapIndex].CardCount;
+        GameManager.Get().EnemyPower= DataManager.Get().GetEnemyPower();
+        UIManager.Get().CreateView(UI_Type_Enum.E_Prepare);
         // The prepare screen is created before CloseView is sent.
-        Singleton<UINotify>.Get().SendNotification(UIEvent.CloseView);
+        UINotify.Get().SendNotification(UIEvent.CloseView);
     }
 
     /// <summary>
@@ -156,17 +156,17 @@ public class MapItemView : BaseView
     /// </summary>
     public void UpdateUI()
     {
-        line.material = index < Singleton<DataManager>.Get().MapIndex ? null : SingletonMonoBehaviour<UIManager>.Get().UIData.Mat_UI_DisableState;
-        select.SetActive(index == Singleton<DataManager>.Get().MapIndex);
-        if (index == Singleton<DataManager>.Get().MapIndex)
+        line.material = index < DataManager.Get().MapIndex ? null : UIManager.Get().UIData.Mat_UI_DisableState;
+        select.SetActive(index == DataManager.Get().MapIndex);
+        if (index == DataManager.Get().MapIndex)
         {
             selectfx.DORotate(Vector3.forward * -360, 30, RotateMode.FastBeyond360).SetLoops(-1, LoopType.Restart).SetEase(Ease.Linear);
             selectmark.DOLocalMoveY(320, 0.5f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutQuad);
         }     
-        selectbtn.interactable = index == Singleton<DataManager>.Get().MapIndex;
-        bg.material = index > Singleton<DataManager>.Get().MapIndex ? SingletonMonoBehaviour<UIManager>.Get().UIData.Mat_UI_DisableState : null;
-        pass.SetActive(index < Singleton<DataManager>.Get().MapIndex);
-        lockobj.SetActive(index > Singleton<DataManager>.Get().MapIndex);
-        num.color = index < Singleton<DataManager>.Get().MapIndex ? UIConstants.Color_Map_Pass : index == Singleton<DataManager>.Get().MapIndex ? UIConstants.Color_Map_Current : UIConstants.Color_Map_Lock;
+        selectbtn.interactable = index == DataManager.Get().MapIndex;
+        bg.material = index > DataManager.Get().MapIndex ? UIManager.Get().UIData.Mat_UI_DisableState : null;
+        pass.SetActive(index < DataManager.Get().MapIndex);
+        lockobj.SetActive(index > DataManager.Get().MapIndex);
+        num.color = index < DataManager.Get().MapIndex ? UIConstants.Color_Map_Pass : index == DataManager.Get().MapIndex ? UIConstants.Color_Map_Current : UIConstants.Color_Map_Lock;
     }
 }

@@ -35,7 +35,7 @@ public class MapView : BaseView
         {
             for (int i = 0; i < 150; i++)
             {
-                MapItemView item = SingletonMonoBehaviour<UIManager>.Get().CreateView<MapItemView>(UI_Type_Enum.E_MapItem);
+                MapItemView item = UIManager.Get().CreateView<MapItemView>(UI_Type_Enum.E_MapItem);
                 item.transform.AddChild_ClearAll(content);
                 item.InitUI(i);
                 items.Add(item);

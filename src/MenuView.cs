@@ -226,10 +226,10 @@ public class MenuView : BaseView
     protected override void OnInit()
     {
         // The saved head value is used directly as an index into the avatar sprites.
-        head.sprite = SingletonMonoBehaviour<UIManager>.Get().UIData.UI_Head[Singleton<DataManager>.Get().Head];
+        head.sprite = UIManager.Get().UIData.UI_Head[DataManager.Get().Head];
 
         // The more-games button is shown only for one ad channel.
-        moregamesbtn.gameObject.SetActive(SingletonMonoBehaviour<AdManager>.Get().CurrentChannel == ChannelType.ChannelType_Oppo);
+        moregamesbtn.gameObject.SetActive(AdManager.Get().CurrentChannel == ChannelType.ChannelType_Oppo);
         privacybtn.gameObject.SetActive(true);
 
         UpdateCoin();
@@ -239,18 +239,18 @@ public class MenuView : BaseView
 
         // Guide step 0 opens the card package panel before the guide view is created. The guide
         // view is therefore created after the panel.
-        if (Singleton<DataManager>.Get().GuideIndex == 0)
+        if (DataManager.Get().GuideIndex == 0)
         {
             OpenCardPackagePanel();
-            SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Guide);
+            UIManager.Get().CreateView(UI_Type_Enum.E_Guide);
         }
-        else if(Singleton<DataManager>.Get().GuideIndex == 6 || Singleton<DataManager>.Get().GuideIndex ==14)
+        else if(DataManager.Get().GuideIndex == 6 || DataManager.Get().GuideIndex ==14)
         {
-            SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Guide);
+            UIManager.Get().CreateView(UI_Type_Enum.E_Guide);
         }
-        else if(Singleton<DataManager>.Get().GuideIndex == 20 && !SingletonMonoBehaviour<GameManager>.Get().IsGuiding)
+        else if(DataManager.Get().GuideIndex == 20 && !GameManager.Get().IsGuiding)
         {
-            SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Guide);
+            UIManager.Get().CreateView(UI_Type_Enum.E_Guide);
         }
 
             // Restart the idle clock so the hint does not show as soon as the menu opens.
@@ -261,7 +261,7 @@ public class MenuView : BaseView
     {
         // "N0" adds group separators, drops decimals and follows the current culture. For example,
         // 1234567 shows as "1,234,567" under an English culture.
-        coin.text = Singleton<DataManager>.Get().Coin.ToString("N0");
+        coin.text = DataManager.Get().Coin.ToString("N0");
     }
     /// <summary>
     /// Rebuilds the card stack from owned counts. It scans from the highest card index down, skips
@@ -271,11 +271,11 @@ public class MenuView : BaseView
     {
         handCard.Clear();
         handCardCount.Clear();
-        for (int i = Singleton<DataManager>.Get().DinosaurCardCount.Length - 1; i >= 0; i--)
+        for (int i = DataManager.Get().DinosaurCardCount.Length - 1; i >= 0; i--)
         {
-            if (Singleton<DataManager>.Get().DinosaurCardCount[i] <= 0) continue;
+            if (DataManager.Get().DinosaurCardCount[i] <= 0) continue;
             handCard.Add(i);
-            handCardCount.Add(Singleton<DataManager>.Get().DinosaurCardCount[i]);
+            handCardCount.Add(DataManager.Get().DinosaurCardCount[i]);
             if (handCard.Count >= 16)
                 break;
         }
@@ -294,11 +294,11 @@ public class MenuView : BaseView
             handleIndex = 0;
             handleCardRect[1].SetAsFirstSibling();
 
-            handleCardIcon[handCardIndex].sprite = Singleton<DataManager>.Get().DinosaurDatas[handCard[handCardIndex]].Card;
-            int attack = Singleton<DataManager>.Get().GetDinosaurAttack(handCard[handCardIndex]);
-            int def = Singleton<DataManager>.Get().GetDinosaurDefence(handCard[handCardIndex]);
-            int speed = Singleton<DataManager>.Get().GetDinosaurSpeed(handCard[handCardIndex]);
-            int hp = Singleton<DataManager>.Get().GetDinosaurHp(handCard[handCardIndex]);
+            handleCardIcon[handCardIndex].sprite = DataManager.Get().DinosaurDatas[handCard[handCardIndex]].Card;
+            int attack = DataManager.Get().GetDinosaurAttack(handCard[handCardIndex]);
+            int def = DataManager.Get().GetDinosaurDefence(handCard[handCardIndex]);
+            int speed = DataManager.Get().GetDinosaurSpeed(handCard[handCardIndex]);
+            int hp = DataManager.Get().GetDinosaurHp(handCard[handCardIndex]);
             string atk = attack.ToString();
             handleCardAtk[handCardIndex].text = "";
             // Each digit becomes a TMP sprite tag whose index equals the digit. For example, 37
@@ -328,11 +328,11 @@ public class MenuView : BaseView
                 handleCardHp[handCardIndex].text += string.Format("<sprite={0}>", (int.Parse(hps.Substring(i, 1)) + 10));
             }
 
-            handleCardIcon[nextHandCardIndex].sprite = Singleton<DataManager>.Get().DinosaurDatas[handCard[nextHandCardIndex]].Card;
-            attack = Singleton<DataManager>.Get().GetDinosaurAttack(handCard[nextHandCardIndex]);
-            def = Singleton<DataManager>.Get().GetDinosaurDefence(handCard[nextHandCardIndex]);
-            speed = Singleton<DataManager>.Get().GetDinosaurSpeed(handCard[nextHandCardIndex]);
-            hp = Singleton<DataManager>.Get().GetDinosaurHp(handCard[nextHandCardIndex]);
+            handleCardIcon[nextHandCardIndex].sprite = DataManager.Get().DinosaurDatas[handCard[nextHandCardIndex]].Card;
+            attack = DataManager.Get().GetDinosaurAttack(handCard[nextHandCardIndex]);
+            def = DataManager.Get().GetDinosaurDefence(handCard[nextHandCardIndex]);
+            speed = DataManager.Get().GetDinosaurSpeed(handCard[nextHandCardIndex]);
+            hp = DataManager.Get().GetDinosaurHp(handCard[nextHandCardIndex]);
             atk = attack.ToString();
             handleCardAtk[nextHandCardIndex].text = "";
             for (int i = 0; i < atk.Length; i++)
@@ -361,52 +361,52 @@ public class MenuView : BaseView
             cardcount.text = "x" + handCardCount[handCardIndex];
             // The card's position in DinosaurCardSlot picks its slot badge sprite. A card not in a
             // slot (-1) hides the badge.
-            int index = Singleton<DataManager>.Get().DinosaurCardSlot.IndexOf(handCard[handCardIndex]);
+            int index = DataManager.Get().DinosaurCardSlot.IndexOf(handCard[handCardIndex]);
             slot[0].gameObject.SetActive(index != -1);
-            slot[0].sprite = index == -1 ? null : SingletonMonoBehaviour<UIManager>.Get().UIData.UI_Card_Slot[index];
+            slot[0].sprite = index == -1 ? null : UIManager.Get().UIData.UI_Card_Slot[index];
             // Resize after the sprite changes so the badge keeps its own pixel size.
             slot[0].SetNativeSize();
             // The furymode marker shows once a card has 10 or more copies.
             furymode[0].SetActive(handCardCount[handCardIndex] >= 10);
 
-            index = Singleton<DataManager>.Get().DinosaurCardSlot.IndexOf(handCard[nextHandCardIndex]);
+            index = DataManager.Get().DinosaurCardSlot.IndexOf(handCard[nextHandCardIndex]);
             slot[1].gameObject.SetActive(index != -1);
-            slot[1].sprite = index == -1 ? null : SingletonMonoBehaviour<UIManager>.Get().UIData.UI_Card_Slot[index];
+            slot[1].sprite = index == -1 ? null : UIManager.Get().UIData.UI_Card_Slot[index];
             slot[1].SetNativeSize();
             furymode[1].SetActive(handCardCount[nextHandCardIndex] >= 10);
         }
 
         // These flags make the prepare and inventory views refresh their card lists the next time
         // they are used.
-        Singleton<DataManager>.Get().RefreshPrepareViewSwitchPopup = true;
-        Singleton<DataManager>.Get().RefreshCardInventoryViewSwitchPopup = true;
+        DataManager.Get().RefreshPrepareViewSwitchPopup = true;
+        DataManager.Get().RefreshCardInventoryViewSwitchPopup = true;
     }
     public void UpdateButton()
     {
         // The daily reward button shows if no reward was taken on today's day-of-year, or if fewer
         // than 5 were taken. Only the day-of-year is compared, so the year plays no part.
-        dailyrewardbtn.gameObject.SetActive(Singleton<DataManager>.Get().DailyRewardTime != DateTime.Now.DayOfYear || Singleton<DataManager>.Get().DailyRewardTimes < 5);
+        dailyrewardbtn.gameObject.SetActive(DataManager.Get().DailyRewardTime != DateTime.Now.DayOfYear || DataManager.Get().DailyRewardTimes < 5);
         // The gift button comes back once at least one hour of local time has passed since
         // TimeLimitedGiftTime.
-        timelimitedbtn.gameObject.SetActive(DateTime.Now.Subtract(Singleton<DataManager>.Get().TimeLimitedGiftTime).TotalHours >= 1);
+        timelimitedbtn.gameObject.SetActive(DateTime.Now.Subtract(DataManager.Get().TimeLimitedGiftTime).TotalHours >= 1);
     }
     public void UpdateRedPoint()
     {
-        lotterybtnredpoint.SetActive(Singleton<DataManager>.Get().LotteryTimes > 0);
-        signbtnredpoint.SetActive(Singleton<DataManager>.Get().SignInRewardTime != DateTime.Now.DayOfYear);
+        lotterybtnredpoint.SetActive(DataManager.Get().LotteryTimes > 0);
+        signbtnredpoint.SetActive(DataManager.Get().SignInRewardTime != DateTime.Now.DayOfYear);
         // A package is due when it is not yet gained and online time has reached its unlock time.
         // Online time is the stored total plus seconds since this launch. For example, 1200 stored
         // plus 600 this session reaches an unlock of 1800. Exactly three packages are read.
-        limitcardpackagebtnredpoint.SetActive(!Singleton<DataManager>.Get().TimeLimitedPackageIsGained[0] && Singleton<DataManager>.Get().OnlineTotalTime + Time.realtimeSinceStartup >= Singleton<DataManager>.Get().TimeLimitedPackageUnlockTime[0] ||
-            !Singleton<DataManager>.Get().TimeLimitedPackageIsGained[1] && Singleton<DataManager>.Get().OnlineTotalTime + Time.realtimeSinceStartup >= Singleton<DataManager>.Get().TimeLimitedPackageUnlockTime[1] ||
-            !Singleton<DataManager>.Get().TimeLimitedPackageIsGained[2] && Singleton<DataManager>.Get().OnlineTotalTime + Time.realtimeSinceStartup >= Singleton<DataManager>.Get().TimeLimitedPackageUnlockTime[2]);
+        limitcardpackagebtnredpoint.SetActive(!DataManager.Get().TimeLimitedPackageIsGained[0] && DataManager.Get().OnlineTotalTime + Time.realtimeSinceStartup >= DataManager.Get().TimeLimitedPackageUnlockTime[0] ||
+            !DataManager.Get().TimeLimitedPackageIsGained[1] && DataManager.Get().OnlineTotalTime + Time.realtimeSinceStartup >= DataManager.Get().TimeLimitedPackageUnlockTime[1] ||
+            !DataManager.Get().TimeLimitedPackageIsGained[2] && DataManager.Get().OnlineTotalTime + Time.realtimeSinceStartup >= DataManager.Get().TimeLimitedPackageUnlockTime[2]);
         // The card package red point shows once the player has at least 100 coins.
-        cardpackagebtnredpoint.SetActive(Singleton<DataManager>.Get().Coin >= 100);
-        if(Singleton<DataManager>.Get().GuideIndex == 20)
+        cardpackagebtnredpoint.SetActive(DataManager.Get().Coin >= 100);
+        if(DataManager.Get().GuideIndex == 20)
         {
-            Singleton<UINotify>.Get().SendNotification(UIEvent.ShowGuide);
+            UINotify.Get().SendNotification(UIEvent.ShowGuide);
         }
-        else if(Singleton<DataManager>.Get().GuideIndex >= 24 && forceOpen)
+        else if(DataManager.Get().GuideIndex >= 24 && forceOpen)
         {
             forceOpenPanel.Clear();
             if (signbtnredpoint.activeSelf)
@@ -426,13 +426,13 @@ public class MenuView : BaseView
                 switch (forceOpenPanel[i])
                 {
                     case 0:
-                        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_SignIn);
+                        UIManager.Get().CreateView(UI_Type_Enum.E_SignIn);
                         break;
                     case 1:
-                        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_TimeLimitedPackage);
+                        UIManager.Get().CreateView(UI_Type_Enum.E_TimeLimitedPackage);
                         break;
                     case 2:
-                        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Lottery);
+                        UIManager.Get().CreateView(UI_Type_Enum.E_Lottery);
                         break;
                     default:
                         break;
@@ -448,12 +448,12 @@ public class MenuView : BaseView
     {
         // Stores the press point in this view's local space, using the UI camera, as the origin
         // for the drag.
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, Input.mousePosition, SingletonMonoBehaviour<UIManager>.Get().UICamera, out hanldePos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, Input.mousePosition, UIManager.Get().UICamera, out hanldePos);
     }
     private void OnPointerPressed()
     {
         Vector2 pos;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, Input.mousePosition, SingletonMonoBehaviour<UIManager>.Get().UICamera, out pos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, Input.mousePosition, UIManager.Get().UICamera, out pos);
         // Only the horizontal offset from the press point moves the card. Vertical movement is
         // ignored.
         handleCardRect[handleIndex].anchoredPosition = Vector2.right * (pos.x - hanldePos.x);
@@ -461,7 +461,7 @@ public class MenuView : BaseView
     private void OnPointerUp()
     {
         Vector2 pos;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, Input.mousePosition, SingletonMonoBehaviour<UIManager>.Get().UICamera, out pos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, Input.mousePosition, UIManager.Get().UICamera, out pos);
         // A swipe past handleOffset in either direction sends the top card out. A shorter one
         // snaps it back.
         if (Mathf.Abs(pos.x - hanldePos.x) >= handleOffset)
@@ -497,11 +497,11 @@ public class MenuView : BaseView
                 }
                 // The card that just went under is refilled with the card that follows the new top
                 // card.
-                handleCardIcon[temp].sprite = Singleton<DataManager>.Get().DinosaurDatas[handCard[nextHandCardIndex]].Card;
-                int attack = Singleton<DataManager>.Get().GetDinosaurAttack(handCard[nextHandCardIndex]);
-                int def = Singleton<DataManager>.Get().GetDinosaurDefence(handCard[nextHandCardIndex]);
-                int speed = Singleton<DataManager>.Get().GetDinosaurSpeed(handCard[nextHandCardIndex]);
-                int hp = Singleton<DataManager>.Get().GetDinosaurHp(handCard[nextHandCardIndex]);
+                handleCardIcon[temp].sprite = DataManager.Get().DinosaurDatas[handCard[nextHandCardIndex]].Card;
+                int attack = DataManager.Get().GetDinosaurAttack(handCard[nextHandCardIndex]);
+                int def = DataManager.Get().GetDinosaurDefence(handCard[nextHandCardIndex]);
+                int speed = DataManager.Get().GetDinosaurSpeed(handCard[nextHandCardIndex]);
+                int hp = DataManager.Get().GetDinosaurHp(handCard[nextHandCardIndex]);
                 string atk = attack.ToString();
                 handleCardAtk[temp].text = "";
                 for (int i = 0; i < atk.Length; i++)
@@ -527,9 +527,9 @@ public class MenuView : BaseView
                     handleCardHp[temp].text += string.Format("<sprite={0}>", (int.Parse(hps.Substring(i, 1)) + 10));
                 }
 
-                int index = Singleton<DataManager>.Get().DinosaurCardSlot.IndexOf(handCard[nextHandCardIndex]);
+                int index = DataManager.Get().DinosaurCardSlot.IndexOf(handCard[nextHandCardIndex]);
                 slot[temp].gameObject.SetActive(index != -1);
-                slot[temp].sprite = index == -1 ? null : SingletonMonoBehaviour<UIManager>.Get().UIData.UI_Card_Slot[index];
+                slot[temp].sprite = index == -1 ? null : UIManager.Get().UIData.UI_Card_Slot[index];
                 slot[temp].SetNativeSize();
                 furymode[temp].SetActive(handCardCount[nextHandCardIndex] >= 10);
                 // The count label changes only when the animation ends, so it shows the old card
@@ -549,52 +549,52 @@ public class MenuView : BaseView
     private void OpenLotteryPanel()
     {
         SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Lottery);
+        UIManager.Get().CreateView(UI_Type_Enum.E_Lottery);
         // At guide step 20, opening a panel closes the guide that UpdateRedPoint showed. The
         // battle button does not do this.
-        if(Singleton<DataManager>.Get().GuideIndex == 20)
+        if(DataManager.Get().GuideIndex == 20)
         {
-            Singleton<UINotify>.Get().SendNotification(UIEvent.CloseGuide);
+            UINotify.Get().SendNotification(UIEvent.CloseGuide);
         }
     }
 
     private void OpenSignInPanel()
     {
         SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_SignIn);
-        if (Singleton<DataManager>.Get().GuideIndex == 20)
+        UIManager.Get().CreateView(UI_Type_Enum.E_SignIn);
+        if (DataManager.Get().GuideIndex == 20)
         {
-            Singleton<UINotify>.Get().SendNotification(UIEvent.CloseGuide);
+            UINotify.Get().SendNotification(UIEvent.CloseGuide);
         }
     }
 
     private void OpenDailyRewardPanel()
     {
         SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_DailyReward);
-        if (Singleton<DataManager>.Get().GuideIndex == 20)
+        UIManager.Get().CreateView(UI_Type_Enum.E_DailyReward);
+        if (DataManager.Get().GuideIndex == 20)
         {
-            Singleton<UINotify>.Get().SendNotification(UIEvent.CloseGuide);
+            UINotify.Get().SendNotification(UIEvent.CloseGuide);
         }
     }
 
     private void OpenTimeLimitedPackagePanel()
     {
         SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_TimeLimitedPackage);
-        if (Singleton<DataManager>.Get().GuideIndex == 20)
+        UIManager.Get().CreateView(UI_Type_Enum.E_TimeLimitedPackage);
+        if (DataManager.Get().GuideIndex == 20)
         {
-            Singleton<UINotify>.Get().SendNotification(UIEvent.CloseGuide);
+            UINotify.Get().SendNotification(UIEvent.CloseGuide);
         }
     }
 
     private void OpenTimeLimitedGiftPanel()
     {
         SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_TimeLimitedGift);
-        if (Singleton<DataManager>.Get().GuideIndex == 20)
+        UIManager.Get().CreateView(UI_Type_Enum.E_TimeLimitedGift);
+        if (DataManager.Get().GuideIndex == 20)
         {
-            Singleton<UINotify>.Get().SendNotification(UIEvent.CloseGuide);
+            UINotify.Get().SendNotification(UIEvent.CloseGuide);
         }
     }
 
@@ -604,10 +604,10 @@ public class MenuView : BaseView
         // Opening a main panel lets reward panels open by themselves again on the next red-point
         // update.
         forceOpen = true;
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Map);
-        if (Singleton<DataManager>.Get().GuideIndex == 20)
+        UIManager.Get().CreateView(UI_Type_Enum.E_Map);
+        if (DataManager.Get().GuideIndex == 20)
         {
-            Singleton<UINotify>.Get().SendNotification(UIEvent.CloseGuide);
+            UINotify.Get().SendNotification(UIEvent.CloseGuide);
         }
     }
 
@@ -615,10 +615,10 @@ public class MenuView : BaseView
     {
         SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         forceOpen = true;
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_CardPackage);
-        if (Singleton<DataManager>.Get().GuideIndex == 20)
+        UIManager.Get().CreateView(UI_Type_Enum.E_CardPackage);
+        if (DataManager.Get().GuideIndex == 20)
         {
-            Singleton<UINotify>.Get().SendNotification(UIEvent.CloseGuide);
+            UINotify.Get().SendNotification(UIEvent.CloseGuide);
         }
     }
 
@@ -626,17 +626,17 @@ public class MenuView : BaseView
     {
         SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         forceOpen = true;
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Battle);
+        UIManager.Get().CreateView(UI_Type_Enum.E_Battle);
     }
 
     private void OpenCardInventoryPanel()
     {
         SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         forceOpen = true;
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_CardInventory); 
-        if (Singleton<DataManager>.Get().GuideIndex == 20)
+        UIManager.Get().CreateView(UI_Type_Enum.E_CardInventory); 
+        if (DataManager.Get().GuideIndex == 20)
         {
-            Singleton<UINotify>.Get().SendNotification(UIEvent.CloseGuide);
+            UINotify.Get().SendNotification(UIEvent.CloseGuide);
         }
     }
 
@@ -644,16 +644,16 @@ public class MenuView : BaseView
     {
         SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         forceOpen = true;
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Store);
-        if (Singleton<DataManager>.Get().GuideIndex == 20)
+        UIManager.Get().CreateView(UI_Type_Enum.E_Store);
+        if (DataManager.Get().GuideIndex == 20)
         {
-            Singleton<UINotify>.Get().SendNotification(UIEvent.CloseGuide);
+            UINotify.Get().SendNotification(UIEvent.CloseGuide);
         }
     }
 
     private void MoreGames()
     {
-        SingletonMonoBehaviour<AdManager>.Get().MoreGames();
+        AdManager.Get().MoreGames();
     }
 
     private void Privacy()

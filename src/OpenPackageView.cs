@@ -109,7 +109,7 @@ public class OpenPackageView : BaseView
         popupadrecyclebtn = GetChildComponent<Button>("adrecyclebtn", popup);
         popupadrecyclebtn.onClick.AddListener(() =>
         {
-            SingletonMonoBehaviour<AdManager>.Get().PlayRewardVideo(() =>
+            AdManager.Get().PlayRewardVideo(() =>
             {
                 Recycle(2);
             });
@@ -162,7 +162,7 @@ public class OpenPackageView : BaseView
         {
             // In guide step 4, a click anywhere advances the card, not only on the mask button.
             // NextCard still rejects it while a reveal is running.
-            if (Singleton<DataManager>.Get().GuideIndex == 4)
+            if (DataManager.Get().GuideIndex == 4)
             {
                 if (Input.GetMouseButtonDown(0))
                 {
@@ -186,14 +186,14 @@ public class OpenPackageView : BaseView
         tempCardId.Clear();
         tempCardId.AddRange(cardId);
         cardIndex = 0;
-        packagebg.sprite = SingletonMonoBehaviour<UIManager>.Get().UIData.UI_Package_Bg[packageIndex];
-        packagepiece.sprite = SingletonMonoBehaviour<UIManager>.Get().UIData.UI_Package_Piece[packageIndex];
+        packagebg.sprite = UIManager.Get().UIData.UI_Package_Bg[packageIndex];
+        packagepiece.sprite = UIManager.Get().UIData.UI_Package_Piece[packageIndex];
         // Summary cards start at zero scale so Step3 can pop them in with DOScale.
         for (int i = 0; i < cardId.Length; i++)
         {
             cards[i].transform.localScale = Vector3.zero;
         }
-        card.sprite = SingletonMonoBehaviour<UIManager>.Get().UIData.UI_CardBack;
+        card.sprite = UIManager.Get().UIData.UI_CardBack;
         root.SetActive(true);
         list.SetActive(false);
         StartCoroutine(Step1());
@@ -210,9 +210,9 @@ public class OpenPackageView : BaseView
 
     IEnumerator Step2()
     {
-        if (Singleton<DataManager>.Get().GuideIndex == 2)
+        if (DataManager.Get().GuideIndex == 2)
         {
-            Singleton<UINotify>.Get().SendNotification(UIEvent.OnGuideNotifycation);
+            UINotify.Get().SendNotification(UIEvent.OnGuideNotifycation);
         }
         animator.SetTrigger("open");
         stepIndex = 1;
@@ -228,9 +228,9 @@ public class OpenPackageView : BaseView
         // instead of the next card.
         if (cardIndex == cardId.Length - 1)
         {
-            if (Singleton<DataManager>.Get().GuideIndex == 4)
+            if (DataManager.Get().GuideIndex == 4)
             {
-                Singleton<UINotify>.Get().SendNotification(UIEvent.OnGuideNotifycation);
+                UINotify.Get().SendNotification(UIEvent.OnGuideNotifycation);
             }
             stepIndex = 2;
             root.gameObject.SetActive(false);
@@ -238,27 +238,27 @@ public class OpenPackageView : BaseView
             listAnim.DORestart(false);
             for (int i = 0; i < tempCardId.Count; i++)
             {
-                cards[i].sprite = Singleton<DataManager>.Get().DinosaurDatas[tempCardId[i]].Card;
+                cards[i].sprite = DataManager.Get().DinosaurDatas[tempCardId[i]].Card;
 
-                string atkStr = Singleton<DataManager>.Get().GetOriginalDinosaurAttack(tempCardId[i]).ToString();
+                string atkStr = DataManager.Get().GetOriginalDinosaurAttack(tempCardId[i]).ToString();
                 atks[i].text = "";
                 for (int j = 0; j < atkStr.Length; j++)
                 {
                     atks[i].text += string.Format("<sprite={0}>", atkStr.Substring(j, 1));
                 }
-                string defStr = Singleton<DataManager>.Get().GetOriginalDinosaurDefence(tempCardId[i]).ToString();
+                string defStr = DataManager.Get().GetOriginalDinosaurDefence(tempCardId[i]).ToString();
                 defs[i].text = "";
                 for (int j = 0; j < defStr.Length; j++)
                 {
                     defs[i].text += string.Format("<sprite={0}>", defStr.Substring(j, 1));
                 }
-                string speedStr = Singleton<DataManager>.Get().GetOriginalDinosaurSpeed(tempCardId[i]).ToString();
+                string speedStr = DataManager.Get().GetOriginalDinosaurSpeed(tempCardId[i]).ToString();
                 speeds[i].text = "";
                 for (int j = 0; j < speedStr.Length; j++)
                 {
                     speeds[i].text += string.Format("<sprite={0}>", speedStr.Substring(j, 1));
                 }
-                string hpStr = Singleton<DataManager>.Get().GetOriginalDinosaurHp(tempCardId[i]).ToString();
+                string hpStr = DataManager.Get().GetOriginalDinosaurHp(tempCardId[i]).ToString();
                 hps[i].text = "";
                 for (int j = 0; j < hpStr.Length; j++)
                 {
@@ -289,7 +289,7 @@ public class OpenPackageView : BaseView
         {
             return;
         }
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         Step3();
     }
 
@@ -300,26 +300,26 @@ public class OpenPackageView : BaseView
         {
             return;
         }
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         popup.SetActive(true);
         curRecycleCount = 1;
         cardcount.text = curCardCount + "张";
         // The recycle price table is indexed by quality minus one, so quality 1 reads entry 0.
         // This is the price for a single card, matching curRecycleCount = 1.
-        curCardPrice = Singleton<DataManager>.Get().DinosaurRecyclePrice[Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber - 1];
+        curCardPrice = DataManager.Get().DinosaurRecyclePrice[DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber - 1];
         cardprice.text = curCardPrice.ToString("N0");
         recyclecount.text = curRecycleCount.ToString();
     }
 
     void ClosePopupPanel()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         popup.SetActive(false);
     }
 
     void ModifyRecycleCount(int number)
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         // The count stays within 1..curCardCount. curCardCount was read before this pack's copy
         // was added, so recycling the maximum still leaves one card.
         if ((number == -1 && curRecycleCount == 1) || (number == 1 && curRecycleCount == curCardCount))
@@ -329,22 +329,22 @@ public class OpenPackageView : BaseView
         curRecycleCount += number;
         // The price is the unit price times the count. For example, a unit price of 100 with a
         // count of 3 gives 300.
-        curCardPrice = Singleton<DataManager>.Get().DinosaurRecyclePrice[Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber - 1] * curRecycleCount;
+        curCardPrice = DataManager.Get().DinosaurRecyclePrice[DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber - 1] * curRecycleCount;
         cardprice.text = curCardPrice.ToString("N0");
         recyclecount.text = curRecycleCount.ToString();
     }
 
     void Recycle(int times)
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         ClosePopupPanel();
         // times is 1 for a plain recycle and 2 after a rewarded video. For example, 300 becomes
         // 600 after the video.
-        Singleton<DataManager>.Get().Coin += curCardPrice * times;
-        ES3.Save("Coin", Singleton<DataManager>.Get().Coin);
-        Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateCoin);
-        Singleton<DataManager>.Get().DinosaurCardCount[cardId[cardIndex]]  -= curRecycleCount;
-        ES3.Save<int[]>("DinosaurCardCount", Singleton<DataManager>.Get().DinosaurCardCount);
+        DataManager.Get().Coin += curCardPrice * times;
+        ES3.Save("Coin", DataManager.Get().Coin);
+        UINotify.Get().SendNotification(UIEvent.UpdateCoin);
+        DataManager.Get().DinosaurCardCount[cardId[cardIndex]]  -= curRecycleCount;
+        ES3.Save<int[]>("DinosaurCardCount", DataManager.Get().DinosaurCardCount);
         // Remove drops only the first matching id, so duplicates of this card elsewhere in the
         // pack stay in the list.
         tempCardId.Remove(cardId[cardIndex]);
@@ -356,10 +356,10 @@ public class OpenPackageView : BaseView
         // Cards of quality above 4 get sound value 4 and the special trigger. They show the card
         // back first and switch to the face after 0.75 s, with a further 0.25 s hold. Other cards
         // show their face at once and unblock after 0.333 s.
-        SingletonMonoBehaviour<SoundManager>.Get().PlaySound((Audio_Type_Enum)(Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? 4 : 0));
-        animator.SetTrigger(Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? "showup_speical" : "showup_normal");
-        card.sprite = Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? SingletonMonoBehaviour<UIManager>.Get().UIData.UI_CardBack : Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].Card;
-        if (Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber <= 4)
+        SoundManager.Get().PlaySound((Audio_Type_Enum)(DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? 4 : 0));
+        animator.SetTrigger(DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? "showup_speical" : "showup_normal");
+        card.sprite = DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? UIManager.Get().UIData.UI_CardBack : DataManager.Get().DinosaurDatas[cardId[cardIndex]].Card;
+        if (DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber <= 4)
         {
             UpdateCardProperty();
         }
@@ -368,23 +368,23 @@ public class OpenPackageView : BaseView
         // The count is read before the increment below, so the text and the recycle limit exclude
         // the copy just drawn. Recycling is offered only for cards not in a slot that were already
         // owned more than once.
-        curCardCount = Singleton<DataManager>.Get().DinosaurCardCount[cardId[cardIndex]];
-        bool isInSlot = Singleton<DataManager>.Get().DinosaurCardSlot.Contains(cardId[cardIndex]);
+        curCardCount = DataManager.Get().DinosaurCardCount[cardId[cardIndex]];
+        bool isInSlot = DataManager.Get().DinosaurCardSlot.Contains(cardId[cardIndex]);
         recyclebtn.gameObject.SetActive(!isInSlot && curCardCount > 1);
         // Ownership is saved as each card is revealed, not when the summary is reached.
-        Singleton<DataManager>.Get().DinosaurCardCount[cardId[cardIndex]]++;
-        ES3.Save<int[]>("DinosaurCardCount", Singleton<DataManager>.Get().DinosaurCardCount);
+        DataManager.Get().DinosaurCardCount[cardId[cardIndex]]++;
+        ES3.Save<int[]>("DinosaurCardCount", DataManager.Get().DinosaurCardCount);
         // Below 10 copies, the text also shows how many more are needed. For example, 7 owned
         // shows 3 remaining.
         count.text = curCardCount >= 10 ? string.Format("当前卡牌数量：{0}张。{1}", curCardCount, isInSlot ? "\n无法回收上阵卡牌。" : "") : string.Format("当前卡牌数量：{0}张，距离狂暴模式还差{1}张。{2}", curCardCount, 10 - curCardCount, isInSlot ? "\n无法回收上阵卡牌。" : "");
 
-        yield return new WaitForSeconds(Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? 0.75f : 0.333f);
-        card.sprite = Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].Card;
-        if (Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4)
+        yield return new WaitForSeconds(DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? 0.75f : 0.333f);
+        card.sprite = DataManager.Get().DinosaurDatas[cardId[cardIndex]].Card;
+        if (DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4)
         {
             UpdateCardProperty();
         }
-        yield return new WaitForSeconds(Singleton<DataManager>.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? 0.25f : 0f);
+        yield return new WaitForSeconds(DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? 0.25f : 0f);
 
         // Input is reopened only after the reveal, including the extra wait for high-quality
         // cards, has finished.
@@ -393,25 +393,25 @@ public class OpenPackageView : BaseView
 
     private void UpdateCardProperty()
     {
-            string atkStr = Singleton<DataManager>.Get().GetOriginalDinosaurAttack(cardId[cardIndex]).ToString();
+            string atkStr = DataManager.Get().GetOriginalDinosaurAttack(cardId[cardIndex]).ToString();
             atk.text = "";
             for (int j = 0; j < atkStr.Length; j++)
             {
                 atk.text += string.Format("<sprite={0}>", atkStr.Substring(j, 1));
             }
-            string defStr = Singleton<DataManager>.Get().GetOriginalDinosaurDefence(cardId[cardIndex]).ToString();
+            string defStr = DataManager.Get().GetOriginalDinosaurDefence(cardId[cardIndex]).ToString();
             def.text = "";
             for (int j = 0; j < defStr.Length; j++)
             {
                 def.text += string.Format("<sprite={0}>", defStr.Substring(j, 1));
             }
-            string speedStr = Singleton<DataManager>.Get().GetOriginalDinosaurSpeed(cardId[cardIndex]).ToString();
+            string speedStr = DataManager.Get().GetOriginalDinosaurSpeed(cardId[cardIndex]).ToString();
             speed.text = "";
             for (int j = 0; j < speedStr.Length; j++)
             {
                 speed.text += string.Format("<sprite={0}>", speedStr.Substring(j, 1));
             }
-            string hpStr = Singleton<DataManager>.Get().GetOriginalDinosaurHp(cardId[cardIndex]).ToString();
+            string hpStr = DataManager.Get().GetOriginalDinosaurHp(cardId[cardIndex]).ToString();
             hp.text = "";
             for (int j = 0; j < hpStr.Length; j++)
             {
@@ -425,7 +425,7 @@ public class OpenPackageView : BaseView
     /// </summary>
     public void OnGuideNotifycation()
     {
-        switch (Singleton<DataManager>.Get().GuideIndex)
+        switch (DataManager.Get().GuideIndex)
         {
             case 3:
                 Step3();

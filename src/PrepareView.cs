@@ -96,7 +96,7 @@ public class PrepareView : BaseView
         closebtn.onClick.AddListener(() =>
         {
             Destroy(true, true);
-            Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateRedPoint);
+            UINotify.Get().SendNotification(UIEvent.UpdateRedPoint);
         });
 
         mypower = GetChildComponent<Text>("mid/mypower/num");
@@ -167,20 +167,20 @@ public class PrepareView : BaseView
     {
         // Map mode shows the level caption and the number field holds the level. Arena mode clears
         // the caption and puts the arena label in the number field.
-        maptitle.text = SingletonMonoBehaviour<GameManager>.Get().GameMode == GameMode.GameMode_Map ? "第            关" : "";
+        maptitle.text = GameManager.Get().GameMode == GameMode.GameMode_Map ? "第            关" : "";
         // MapIndex is zero-based, so index 0 shows level 1.
-        mapnumber.text = SingletonMonoBehaviour<GameManager>.Get().GameMode == GameMode.GameMode_Map ? (Singleton<DataManager>.Get().MapIndex + 1).ToString() : "竞技对决";
-        mypower.text = "战斗力:" + Singleton<DataManager>.Get().FightPower;
-        enemypower.text = "战斗力:" + SingletonMonoBehaviour<GameManager>.Get().EnemyPower;
+        mapnumber.text = GameManager.Get().GameMode == GameMode.GameMode_Map ? (DataManager.Get().MapIndex + 1).ToString() : "竞技对决";
+        mypower.text = "战斗力:" + DataManager.Get().FightPower;
+        enemypower.text = "战斗力:" + GameManager.Get().EnemyPower;
 
         for (int i = 0; i < mycard.Length; i++)
         {
-            mycard[i].sprite = Singleton<DataManager>.Get().DinosaurDatas[Singleton<DataManager>.Get().DinosaurCardSlot[i]].Card;
+            mycard[i].sprite = DataManager.Get().DinosaurDatas[DataManager.Get().DinosaurCardSlot[i]].Card;
 
-            int atk = Singleton<DataManager>.Get().GetDinosaurAttack(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-            int def = Singleton<DataManager>.Get().GetDinosaurDefence(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-            int speed = Singleton<DataManager>.Get().GetDinosaurSpeed(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-            int hp = Singleton<DataManager>.Get().GetDinosaurHp(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
+            int atk = DataManager.Get().GetDinosaurAttack(DataManager.Get().DinosaurCardSlot[i]);
+            int def = DataManager.Get().GetDinosaurDefence(DataManager.Get().DinosaurCardSlot[i]);
+            int speed = DataManager.Get().GetDinosaurSpeed(DataManager.Get().DinosaurCardSlot[i]);
+            int hp = DataManager.Get().GetDinosaurHp(DataManager.Get().DinosaurCardSlot[i]);
 
             string atkstring = atk.ToString();
             mycardatk[i].text = "";
@@ -215,20 +215,20 @@ public class PrepareView : BaseView
             }
 
             // Fury mode shows once ten or more copies of that card are owned.
-            mycardfurymode[i].SetActive(Singleton<DataManager>.Get().DinosaurCardCount[Singleton<DataManager>.Get().DinosaurCardSlot[i]] >= 10);
-            mycardcount[i].text = "x" + Singleton<DataManager>.Get().DinosaurCardCount[Singleton<DataManager>.Get().DinosaurCardSlot[i]];
+            mycardfurymode[i].SetActive(DataManager.Get().DinosaurCardCount[DataManager.Get().DinosaurCardSlot[i]] >= 10);
+            mycardcount[i].text = "x" + DataManager.Get().DinosaurCardCount[DataManager.Get().DinosaurCardSlot[i]];
         }
 
         for (int i = 0; i < enemycard.Length; i++)
         {
-            enemycard[i].sprite = Singleton<DataManager>.Get().DinosaurDatas[SingletonMonoBehaviour<GameManager>.Get().EnemyCardId[i]].Card;
+            enemycard[i].sprite = DataManager.Get().DinosaurDatas[GameManager.Get().EnemyCardId[i]].Card;
 
             // Enemy stats depend on the enemy's own copy counts, while the player's stats are
             // looked up by card id alone.
-            int atk = Singleton<DataManager>.Get().GetDinosaurAttack(SingletonMonoBehaviour<GameManager>.Get().EnemyCardId[i], SingletonMonoBehaviour<GameManager>.Get().EnemyCardCount[i]);
-            int def = Singleton<DataManager>.Get().GetDinosaurDefence(SingletonMonoBehaviour<GameManager>.Get().EnemyCardId[i], SingletonMonoBehaviour<GameManager>.Get().EnemyCardCount[i]);
-            int speed = Singleton<DataManager>.Get().GetDinosaurSpeed(SingletonMonoBehaviour<GameManager>.Get().EnemyCardId[i], SingletonMonoBehaviour<GameManager>.Get().EnemyCardCount[i]);
-            int hp = Singleton<DataManager>.Get().GetDinosaurHp(SingletonMonoBehaviour<GameManager>.Get().EnemyCardId[i], SingletonMonoBehaviour<GameManager>.Get().EnemyCardCount[i]);
+            int atk = DataManager.Get().GetDinosaurAttack(GameManager.Get().EnemyCardId[i], GameManager.Get().EnemyCardCount[i]);
+            int def = DataManager.Get().GetDinosaurDefence(GameManager.Get().EnemyCardId[i], GameManager.Get().EnemyCardCount[i]);
+            int speed = DataManager.Get().GetDinosaurSpeed(GameManager.Get().EnemyCardId[i], GameManager.Get().EnemyCardCount[i]);
+            int hp = DataManager.Get().GetDinosaurHp(GameManager.Get().EnemyCardId[i], GameManager.Get().EnemyCardCount[i]);
 
             string atkstring = atk.ToString();
             enemycardatk[i].text = "";
@@ -258,10 +258,10 @@ public class PrepareView : BaseView
                 enemycardhp[i].text += string.Format("<sprite={0}>", int.Parse(hpstring.Substring(j, 1)) + 10);
             }
 
-            enemycardfurymode[i].SetActive(SingletonMonoBehaviour<GameManager>.Get().EnemyCardCount[i] >= 10);
+            enemycardfurymode[i].SetActive(GameManager.Get().EnemyCardCount[i] >= 10);
             // The count label is switched on here for every enemy slot.
             enemycardcount[i].gameObject.SetActive(true);
-            enemycardcount[i].text = "x" + SingletonMonoBehaviour<GameManager>.Get().EnemyCardCount[i];
+            enemycardcount[i].text = "x" + GameManager.Get().EnemyCardCount[i];
         }
 
         // Restart the start button's pulse each time the view is initialised.
@@ -271,7 +271,7 @@ public class PrepareView : BaseView
 
     IEnumerator StartGame()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
 
         // Stop both pulses and reset their scale to 1, so the button is not frozen mid-pulse
         // during the 1.5 s input block.
@@ -286,46 +286,46 @@ public class PrepareView : BaseView
         // This view is destroyed before the menu and view close notifications are sent and the
         // game scene starts loading.
         Destroy(true, true);
-        Singleton<UINotify>.Get().SendNotification(UIEvent.CloseMenu);
-        Singleton<UINotify>.Get().SendNotification(UIEvent.CloseView);
+        UINotify.Get().SendNotification(UIEvent.CloseMenu);
+        UINotify.Get().SendNotification(UIEvent.CloseView);
 
-        SingletonMonoBehaviour<UIManager>.Get().CreateView(UI_Type_Enum.E_Game);
-        Singleton<LoadingManager>.Get().LoadNextScene("scene_game");
+        UIManager.Get().CreateView(UI_Type_Enum.E_Game);
+        LoadingManager.Get().LoadNextScene("scene_game");
     }
 
     private void GetBestSlot()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         // The best lineup is applied only inside the reward callback, so it depends on the ad
         // completing.
-        SingletonMonoBehaviour<AdManager>.Get().PlayRewardVideo(() =>
+        AdManager.Get().PlayRewardVideo(() =>
         {
-            Singleton<DataManager>.Get().GetBestSlot();
+            DataManager.Get().GetBestSlot();
             // UpdateCard redraws all three slots and the power; the argument is not read.
             UpdateCard(0);
-            Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateCard);
-            Singleton<FxManager>.Get().SpawnFx(SingletonMonoBehaviour<UIManager>.Get().UIData.Fx_Tips, TipsType.TipsType_BestSlot);
+            UINotify.Get().SendNotification(UIEvent.UpdateCard);
+            FxManager.Get().SpawnFx(UIManager.Get().UIData.Fx_Tips, TipsType.TipsType_BestSlot);
         });
     }
 
     private void OpenInfoPopup(int slotIndex)
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
 
         this.slotIndex = slotIndex;
         // The info and switch popups use this card id, captured now, even if the slot changes
         // later.
-        cardIndex = Singleton<DataManager>.Get().DinosaurCardSlot[slotIndex];
+        cardIndex = DataManager.Get().DinosaurCardSlot[slotIndex];
 
         infopopup.SetActive(true);
         // The popup reuses the sprite already shown in the slot, so it matches whatever the last
         // redraw set.
         infopopupcard.sprite = mycard[slotIndex].sprite;
 
-        int atk = Singleton<DataManager>.Get().GetDinosaurAttack(Singleton<DataManager>.Get().DinosaurCardSlot[slotIndex]);
-        int def = Singleton<DataManager>.Get().GetDinosaurDefence(Singleton<DataManager>.Get().DinosaurCardSlot[slotIndex]);
-        int speed = Singleton<DataManager>.Get().GetDinosaurSpeed(Singleton<DataManager>.Get().DinosaurCardSlot[slotIndex]);
-        int hp = Singleton<DataManager>.Get().GetDinosaurHp(Singleton<DataManager>.Get().DinosaurCardSlot[slotIndex]);
+        int atk = DataManager.Get().GetDinosaurAttack(DataManager.Get().DinosaurCardSlot[slotIndex]);
+        int def = DataManager.Get().GetDinosaurDefence(DataManager.Get().DinosaurCardSlot[slotIndex]);
+        int speed = DataManager.Get().GetDinosaurSpeed(DataManager.Get().DinosaurCardSlot[slotIndex]);
+        int hp = DataManager.Get().GetDinosaurHp(DataManager.Get().DinosaurCardSlot[slotIndex]);
 
         string atkstring = atk.ToString();
         infopopupatk.text = "";
@@ -355,29 +355,29 @@ public class PrepareView : BaseView
             infopopuphp.text += string.Format("<sprite={0}>", int.Parse(hpstring.Substring(i, 1)) + 10);
         }
 
-        infopopupcount.text = string.Format("当前卡牌数量:{0}张。", Singleton<DataManager>.Get().DinosaurCardCount[cardIndex]);
+        infopopupcount.text = string.Format("当前卡牌数量:{0}张。", DataManager.Get().DinosaurCardCount[cardIndex]);
     }
 
     private void CloseInfoPopup()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
 
         infopopup.SetActive(false);
     }
 
     private void OpenSwitchPopup()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
 
         infopopup.SetActive(false);
         switchpopup.SetActive(true);
 
         // Rebuild the list only when a different slot is inspected or DataManager requests a
         // refresh. Otherwise the earlier items and scroll position stay.
-        if (lastSlotIndex != slotIndex || Singleton<DataManager>.Get().RefreshPrepareViewSwitchPopup)
+        if (lastSlotIndex != slotIndex || DataManager.Get().RefreshPrepareViewSwitchPopup)
         {
             // The flag is cleared before rebuilding, so one request causes exactly one rebuild.
-            Singleton<DataManager>.Get().RefreshPrepareViewSwitchPopup = false;
+            DataManager.Get().RefreshPrepareViewSwitchPopup = false;
             // Remember the slot the list is built for, so OpenSwitchPopup can tell whether it is stale.
             lastSlotIndex = slotIndex;
 
@@ -395,18 +395,18 @@ public class PrepareView : BaseView
             switchpopuproot.localPosition = Vector3.zero;
 
             // The stats of the card now in the slot are handed to every item.
-            int atk = Singleton<DataManager>.Get().GetDinosaurAttack(cardIndex);
-            int def = Singleton<DataManager>.Get().GetDinosaurDefence(cardIndex);
-            int speed = Singleton<DataManager>.Get().GetDinosaurSpeed(cardIndex);
-            int hp = Singleton<DataManager>.Get().GetDinosaurHp(cardIndex);
+            int atk = DataManager.Get().GetDinosaurAttack(cardIndex);
+            int def = DataManager.Get().GetDinosaurDefence(cardIndex);
+            int speed = DataManager.Get().GetDinosaurSpeed(cardIndex);
+            int hp = DataManager.Get().GetDinosaurHp(cardIndex);
             // Card ids are walked from highest to lowest, so the list shows them in that order.
-            for (int i = Singleton<DataManager>.Get().DinosaurCardCount.Length - 1; i >= 0; i--)
+            for (int i = DataManager.Get().DinosaurCardCount.Length - 1; i >= 0; i--)
             {
                 // Only owned cards are listed (count not zero), and the card already in this slot
                 // is left out.
-                if (Singleton<DataManager>.Get().DinosaurCardCount[i] != 0 && cardIndex != i)
+                if (DataManager.Get().DinosaurCardCount[i] != 0 && cardIndex != i)
                 {
-                    CardItemView cardItem = SingletonMonoBehaviour<UIManager>.Get().CreateView<CardItemView>(UI_Type_Enum.E_CardItem);
+                    CardItemView cardItem = UIManager.Get().CreateView<CardItemView>(UI_Type_Enum.E_CardItem);
                     MyTools.AddChild_ClearAll(cardItem.transform, switchpopuproot, true);
                     // Each item gets this slot index and UpdateCard as its callback.
                     cardItem.InitUI(slotIndex, i, true, UpdateCard, atk, def, speed, hp);
@@ -418,7 +418,7 @@ public class PrepareView : BaseView
 
     private void CloseSwitchPopup()
     {
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
+        SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
 
         switchpopup.SetActive(false);
     }
@@ -428,16 +428,16 @@ public class PrepareView : BaseView
         // Hide the switch list, then redraw the power and all three slots from DataManager.
         switchpopup.SetActive(false);
 
-        mypower.text = "战斗力:" + Singleton<DataManager>.Get().FightPower;
+        mypower.text = "战斗力:" + DataManager.Get().FightPower;
 
         for (int i = 0; i < mycard.Length; i++)
         {
-            mycard[i].sprite = Singleton<DataManager>.Get().DinosaurDatas[Singleton<DataManager>.Get().DinosaurCardSlot[i]].Card;
+            mycard[i].sprite = DataManager.Get().DinosaurDatas[DataManager.Get().DinosaurCardSlot[i]].Card;
 
-            int atk = Singleton<DataManager>.Get().GetDinosaurAttack(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-            int def = Singleton<DataManager>.Get().GetDinosaurDefence(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-            int speed = Singleton<DataManager>.Get().GetDinosaurSpeed(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
-            int hp = Singleton<DataManager>.Get().GetDinosaurHp(Singleton<DataManager>.Get().DinosaurCardSlot[i]);
+            int atk = DataManager.Get().GetDinosaurAttack(DataManager.Get().DinosaurCardSlot[i]);
+            int def = DataManager.Get().GetDinosaurDefence(DataManager.Get().DinosaurCardSlot[i]);
+            int speed = DataManager.Get().GetDinosaurSpeed(DataManager.Get().DinosaurCardSlot[i]);
+            int hp = DataManager.Get().GetDinosaurHp(DataManager.Get().DinosaurCardSlot[i]);
 
             string atkstring = atk.ToString();
             mycardatk[i].text = "";
@@ -467,8 +467,8 @@ public class PrepareView : BaseView
                 mycardhp[i].text += string.Format("<sprite={0}>", int.Parse(hpstring.Substring(j, 1)) + 10);
             }
             
-            mycardfurymode[i].SetActive(Singleton<DataManager>.Get().DinosaurCardCount[Singleton<DataManager>.Get().DinosaurCardSlot[i]] >= 10);
-            mycardcount[i].text = "x" + Singleton<DataManager>.Get().DinosaurCardCount[Singleton<DataManager>.Get().DinosaurCardSlot[i]];
+            mycardfurymode[i].SetActive(DataManager.Get().DinosaurCardCount[DataManager.Get().DinosaurCardSlot[i]] >= 10);
+            mycardcount[i].text = "x" + DataManager.Get().DinosaurCardCount[DataManager.Get().DinosaurCardSlot[i]];
         }
     }
 
@@ -479,14 +479,14 @@ public class PrepareView : BaseView
     /// </summary>
     public void OnGuideNotifycation()
     {
-        switch (Singleton<DataManager>.Get().GuideIndex)
+        switch (DataManager.Get().GuideIndex)
         {
             case 16:
             case 22:
-                Singleton<DataManager>.Get().GetBestSlot();
+                DataManager.Get().GetBestSlot();
                 UpdateCard(0);
-                Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateCard);
-                Singleton<FxManager>.Get().SpawnFx(SingletonMonoBehaviour<UIManager>.Get().UIData.Fx_Tips, TipsType.TipsType_BestSlot);
+                UINotify.Get().SendNotification(UIEvent.UpdateCard);
+                FxManager.Get().SpawnFx(UIManager.Get().UIData.Fx_Tips, TipsType.TipsType_BestSlot);
                 break;
             case 17:
             case 23:

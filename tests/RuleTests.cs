@@ -50,11 +50,11 @@ public class RuleTests
     [Fact]
     public void TheCurrentStagesEffectTurnsAFullCircleEvery30Seconds()
     {
-        var data = Singleton<DataManager>.Get();
+        var data = DataManager.Get();
         data.DinosaurDatas = Data().DinosaurDatas;
         data.MapDatas = Resources.Load<MapDataList>("data/data_map_all").MapDatas.ToArray();
         data.MapIndex = 0;
-        var item = SingletonMonoBehaviour<UIManager>.Get().CreateView<MapItemView>(UI_Type_Enum.E_MapItem);
+        var item = UIManager.Get().CreateView<MapItemView>(UI_Type_Enum.E_MapItem);
         item.InitUI(0);
         EngineHost.Run(7.5f);
         Assert.Equal(-90f, item.transform.Find("select/fx").localEulerAngles.z, 1f);
@@ -72,11 +72,11 @@ public class RuleTests
     public void NotificationsReachOnlyTheActionsSubscribedToThem()
     {
         var listener = new Listener { ViewComponent = new GameObject("view").AddComponent<BaseView>() };
-        Singleton<UINotify>.Get().AddObserver(listener);
-        Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateCard);
-        Singleton<UINotify>.Get().SendNotification(UIEvent.UpdateCoin, 7);
+        UINotify.Get().AddObserver(listener);
+        UINotify.Get().SendNotification(UIEvent.UpdateCard);
+        UINotify.Get().SendNotification(UIEvent.UpdateCoin, 7);
         Assert.Equal(UIEvent.UpdateCoin, Assert.Single(listener.Heard).Name);
         Assert.Equal(7, listener.Heard[0].Data[0]);
-        Singleton<UINotify>.Get().RemoveObserver(listener);
+        UINotify.Get().RemoveObserver(listener);
     }
 }
