@@ -7,13 +7,13 @@ namespace Nova
 
         public override UnityEngine.Object Load (long entityId, string name, bool isUnloadOnSwitchScene, params UnityEngine.Object[] objs) {
             base.Load (entityId, name, isUnloadOnSwitchScene, objs);
-            oo = ResourcesLoader.LoadAsset<UnityEngine.Object> (name);
-            return oo;
+            asset = ResourcesLoader.LoadAsset<UnityEngine.Object> (name);
+            return asset;
         }
 
         public override void LoadAsync (long entityId, string name, bool isUnloadOnSwitchScene, params UnityEngine.Object[] objs) {
             base.LoadAsync (entityId, name, isUnloadOnSwitchScene, objs);
-            oo = ResourcesLoader.LoadAsset<UnityEngine.Object> (name);
+            asset = ResourcesLoader.LoadAsset<UnityEngine.Object> (name);
             LoadFinish ();
         }
     }

@@ -9,20 +9,20 @@ namespace Nova
         protected string name;
         protected long _entityId;
         public int loaderId;
-        public UnityEngine.Object oo { get; protected set; }
+        public UnityEngine.Object asset { get; protected set; }
         public System.Action<BaseLoaderCallbackParam> LoadFinishCallback;
 
         public virtual void Release () {
             LoadFinishCallback = null;
-            if (oo != null) {
+            if (asset != null) {
                 // Meshes and textures are never destroyed on release; every other loaded object is
                 // destroyed.
-                if (oo is UnityEngine.Mesh || oo is UnityEngine.Texture) {
+                if (asset is UnityEngine.Mesh || asset is UnityEngine.Texture) {
                     //nothing need todo
                 } else {
-                    UnityEngine.Object.Destroy (oo);
+                    UnityEngine.Object.Destroy (asset);
                 }
-                oo = null;
+                asset = null;
             }
         }
 
@@ -43,8 +43,8 @@ namespace Nova
             var cb = new BaseLoaderCallbackParam ();
             // The callback carries either the loaded asset or, when nothing was loaded, the entity
             // id.
-            if (oo != null) {
-                cb.asset = oo;
+            if (asset != null) {
+                cb.asset = asset;
             } else {
                 cb.entityId = _entityId;
             }

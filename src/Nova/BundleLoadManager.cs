@@ -33,7 +33,7 @@ namespace Nova
         public float GetPercent()
         {
             index++;
-            float a = perEntityPercent * index;
+            float percent = perEntityPercent * index;
 
             if (index >= _totalCount)
             {
@@ -43,11 +43,11 @@ namespace Nova
 
             // A threshold below 1 tolerates float rounding on the last step. The camera path
             // object is looked up only once.
-            if (a >= 0.999f && _cameraPathGO == null)
+            if (percent >= 0.999f && _cameraPathGO == null)
             {
                 this._cameraPathGO = GameObject.Find("StartCameraPathInfo");
             }
-            return a;
+            return percent;
         }
 
         private GameObject _cameraPathGO;
@@ -137,11 +137,10 @@ namespace Nova
         /// <summary>
         /// Every call makes a new loader under the next id. The name argument is not used here.
         /// </summary>
-        AssetLoader GetLoader (string name, System.Action<BaseLoaderCallbackParam> ballback) {
-            AssetLoader loader = null;
-            loader = new AssetLoader ();
+        AssetLoader GetLoader (string name, System.Action<BaseLoaderCallbackParam> callback) {
+            AssetLoader loader = new AssetLoader ();
 
-            loader.LoadFinishCallback = ballback;
+            loader.LoadFinishCallback = callback;
             loader.loaderId = index++;
             _loaders.Add (loader.loaderId, loader);
             return loader;
@@ -154,25 +153,25 @@ namespace Nova
 
                         // A default KeyValuePair has Value 0, and real ids start at 1, so 0 means
                         // no match was found.
-                        KeyValuePair<Object, int> enter = new KeyValuePair<UnityEngine.Object, int> ();
+                        KeyValuePair<Object, int> entry = new KeyValuePair<UnityEngine.Object, int> ();
                         foreach (var item in _SpawnSyncGoDict) {
                             if (item.Value == loaderId) {
-                                enter = item;
+                                entry = item;
                                 break;
                             }
                         }
                         // In Resources mode a loader is removed only when one of its objects is in
                         // _SpawnSyncGoDict.
-                        if (enter.Value != 0 && enter.Value == loaderId) {
-                            _SpawnSyncGoDict.Remove (enter.Key);
-                            Object oo = enter.Key;
+                        if (entry.Value != 0 && entry.Value == loaderId) {
+                            _SpawnSyncGoDict.Remove (entry.Key);
+                            Object asset = entry.Key;
 
                             // Meshes and textures are kept alive here too, the same as in
                             // BaseLoader.Release.
-                            if (oo is UnityEngine.Mesh || oo is UnityEngine.Texture) {
+                            if (asset is UnityEngine.Mesh || asset is UnityEngine.Texture) {
                                 //nothing need todo
                             } else {
-                                UnityEngine.Object.Destroy (oo);
+                                UnityEngine.Object.Destroy (asset);
                             }
 
                             _loaders[loaderId].Release ();
