@@ -91,8 +91,8 @@ public class Packager
     {
         try
         {
-            FileStream fs = new FileStream(file, System.IO.FileMode.Open);
-            System.Security.Cryptography.MD5 md5 = new MD5CryptoServiceProvider();
+            FileStream fs = new FileStream(file, FileMode.Open);
+            MD5 md5 = new MD5CryptoServiceProvider();
             byte[] retVal = md5.ComputeHash(fs);
             fs.Close();
             StringBuilder sb = new StringBuilder();
@@ -217,19 +217,19 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
         sw.WriteLine("ver:" + gameDataVer);
 
         Packager.StartRecursive(Packager.hotUpdateDownloadPath);
-        List<string> files1 = Packager.GetFiles();
-        for (int i = 0; i < files1.Count; i++)
+        List<string> localAssetFiles = Packager.GetFiles();
+        for (int i = 0; i < localAssetFiles.Count; i++)
         {
-            string fileName = Path.GetFileNameWithoutExtension(files1[i]);
-            string extension = Path.GetExtension(files1[i]);
+            string fileName = Path.GetFileNameWithoutExtension(localAssetFiles[i]);
+            string extension = Path.GetExtension(localAssetFiles[i]);
             if (fileName.Equals("StreamingAssets")) continue;
             if (extension.Equals(".meta")) continue;
-            long size = new FileInfo(files1[i]).Length;
-            string stur = System.IO.Directory.GetParent(files1[i]).ToString();
-            string[] nmp = stur.Split('\\', '/');
-            string at = nmp[nmp.Length - 1];
+            long size = new FileInfo(localAssetFiles[i]).Length;
+            string parentPath = Directory.GetParent(localAssetFiles[i]).ToString();
+            string[] parentParts = parentPath.Split('\\', '/');
+            string folder = parentParts[parentParts.Length - 1];
 
-            WriteFile(sw, at + "/" + fileName + extension, files1[i], size);
+            WriteFile(sw, folder + "/" + fileName + extension, localAssetFiles[i], size);
         }
         sw.Close();
         StartCoroutine(CheckRequaireUpdateFile());
@@ -327,14 +327,14 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
     {
         foreach (var item in requaireDeleteFiles)
         {
-            string kk = Path.GetExtension(item);
-            if (kk.Equals(".json"))
+            string extension = Path.GetExtension(item);
+            if (extension.Equals(".json"))
             {
                 string target = Packager.hotUpdateDownloadPath + "/" + item;
                 if (IsUnderDownloadPath(target))
                     File.Delete(target);
             }
-            if (kk.Equals(".unity3d") || kk.Equals(".manifest"))
+            if (extension.Equals(".unity3d") || extension.Equals(".manifest"))
             {
                 string target = Packager.hotUpdateDownloadPath + "/" + item;
                 if (IsUnderDownloadPath(target))
@@ -472,8 +472,7 @@ public class HotUpdate : SingletonMonoBehaviour<HotUpdate>
             string[] allFiles = fileStr.Split(',');
             for (int i = 1; i < allFiles.Length; i++)
             {
-                string ss = allFiles[i].Split('|')[0];
-                string requaireCopyFile = ss;
+                string requaireCopyFile = allFiles[i].Split('|')[0];
                 if (requaireCopyFile.Contains(".unity3d"))
                 {
                     request = UnityWebRequest.Get(new Uri(Application.streamingAssetsPath + "/bundles/" + requaireCopyFile));
