@@ -167,9 +167,8 @@ public class GameView : BaseView
         Image tempenemyshield = enemyshieldroot.GetComponent<Image>();
         // Image.material hands out the shared material, so each shield gets its own copy. Without
         // it, setting _Dissolve on one shield would also change the other and the asset.
-        Material tempenemyshieldregion = new Material(tempenemyshield.material);
-        tempenemyshield.material = tempenemyshieldregion;
-        enemyshield = tempenemyshield.material;
+        enemyshield = new Material(tempenemyshield.material);
+        tempenemyshield.material = enemyshield;
         enemyreflectdamage = GetChildComponent<Text>("mid/reflecttext2", fight, false);
         enemyreflectexplosion = GetChild("shield_explosion", enemyshieldroot, true);
         enemyexplosion = GetChild("card1/explosion", enemy, false);
@@ -193,9 +192,8 @@ public class GameView : BaseView
         myshieldroot = GetChild("card1/shield", my, false);
         Image tempmyshield = myshieldroot.GetComponent<Image>();
         // Same per-card material copy as the enemy shield, so the two dissolves stay independent.
-        Material tempmyshieldregion = new Material(tempmyshield.material);
-        tempmyshield.material = tempmyshieldregion;
-        myshield = tempmyshield.material;
+        myshield = new Material(tempmyshield.material);
+        tempmyshield.material = myshield;
         myreflectdamage = GetChildComponent<Text>("mid/reflecttext1", fight, false);
         myreflectexplosion = GetChild("shield_explosion", myshieldroot, true);
         myexplosion = GetChild("card1/explosion", my, false);
@@ -212,7 +210,6 @@ public class GameView : BaseView
         endingAnimator = ending.GetComponent<Animator>();
         score = GetChildComponent<Text>("mid/score/result", ending, false);
         title = GetChildComponent<Text>("mid/base/contentbg/text", ending, false);
-        gainbtn = GetChildComponent<Button>("mid/btns/gainbtn", ending, false);
         reward = GetChildComponent<Text>("mid/bouns/value", ending, false);
         cardreward = GetChildComponent<Image>("mid/base/cardbouns/icon", ending, false);
         cardrewardatk = GetChildComponent<TextMeshProUGUI>("mid/base/cardbouns/atk", ending, false);
@@ -301,29 +298,25 @@ public class GameView : BaseView
         //初始显示
         ready.SetActive(true);
         readyenemycard.sprite = DataManager.Get().DinosaurDatas[enemyCardId[0]].Card;
-        int tempValue = enemyCardAtk[0];
-        int tempDef = enemyCardDef[0];
-        int tempSpeed = enemyCardSpeed[0];
-        int tempHp = enemyCardHp[0];
-        var atkstr = tempValue.ToString();
+        var atkstr = enemyCardAtk[0].ToString();
         readyenemycardatk.text = "";
         for (int i = 0; i < atkstr.Length; i++)
         {
             readyenemycardatk.text += string.Format("<sprite={0}>", atkstr.Substring(i, 1));
         }
-        var defstr = tempDef.ToString();
+        var defstr = enemyCardDef[0].ToString();
         readyenemycarddef.text = "";
         for (int i = 0; i < defstr.Length; i++)
         {
             readyenemycarddef.text += string.Format("<sprite={0}>", defstr.Substring(i, 1));
         }
-        var speedstr = tempSpeed.ToString();
+        var speedstr = enemyCardSpeed[0].ToString();
         readyenemycardspeed.text = "";
         for (int i = 0; i < speedstr.Length; i++)
         {
             readyenemycardspeed.text += string.Format("<sprite={0}>", speedstr.Substring(i, 1));
         }
-        var hpstr = tempHp.ToString();
+        var hpstr = enemyCardHp[0].ToString();
         readyenemycardhp.text = "";
         for (int i = 0; i < hpstr.Length; i++)
         {
@@ -335,29 +328,25 @@ public class GameView : BaseView
         readyenemycardfurymode.SetActive(enemyCardCount[0] >= 10);
         readyenemycardcount.text = "x" + enemyCardCount[0];
         readymycard.sprite = DataManager.Get().DinosaurDatas[myCardId[0]].Card;
-        tempValue = myCardAtk[0];
-        tempDef = myCardDef[0];
-        tempSpeed = myCardSpeed[0];
-        tempHp = myCardHp[0];
-        atkstr = tempValue.ToString();
+        atkstr = myCardAtk[0].ToString();
         readymycardatk.text = "";
         for (int i = 0; i < atkstr.Length; i++)
         {
             readymycardatk.text += string.Format("<sprite={0}>", atkstr.Substring(i, 1));
         }
-        defstr = tempDef.ToString();
+        defstr = myCardDef[0].ToString();
         readymycarddef.text = "";
         for (int i = 0; i < defstr.Length; i++)
         {
             readymycarddef.text += string.Format("<sprite={0}>", defstr.Substring(i, 1));
         }
-        speedstr = tempSpeed.ToString();
+        speedstr = myCardSpeed[0].ToString();
         readymycardspeed.text = "";
         for (int i = 0; i < speedstr.Length; i++)
         {
             readymycardspeed.text += string.Format("<sprite={0}>", speedstr.Substring(i, 1));
         }
-        hpstr = tempHp.ToString();
+        hpstr = myCardHp[0].ToString();
         readymycardhp.text = "";
         for (int i = 0; i < hpstr.Length; i++)
         {
@@ -434,30 +423,26 @@ public class GameView : BaseView
         myreflectexplosion.SetActive(false);
         enemyreflectexplosion.SetActive(false);
         //数值
-        int tempValue = myCardAtk[roundIndex - 1];
-        int tempDef = myCardDef[roundIndex - 1];
-        int tempSpeed = myCardSpeed[roundIndex - 1];
-        int tempHp = myCardHp[roundIndex - 1];
-        var atkstr = tempValue.ToString();
+        var atkstr = myCardAtk[roundIndex - 1].ToString();
         mycardatk.text = mycarddef.text = mycardspeed.text = mycardhp.text = "";
         for (int i = 0; i < atkstr.Length; i++)
         {
             mycardatk.text += string.Format("<sprite={0}>", atkstr.Substring(i, 1));
         }
         myextracardatk.text = mycardatk.text;
-        var defstr = tempDef.ToString();
+        var defstr = myCardDef[roundIndex - 1].ToString();
         for (int i = 0; i < defstr.Length; i++)
         {
             mycarddef.text += string.Format("<sprite={0}>", defstr.Substring(i, 1));
         }
         myextracarddef.text = mycarddef.text;
-        var speedstr = tempSpeed.ToString();
+        var speedstr = myCardSpeed[roundIndex - 1].ToString();
         for (int i = 0; i < speedstr.Length; i++)
         {
             mycardspeed.text += string.Format("<sprite={0}>", speedstr.Substring(i, 1));
         }
         myextracardspeed.text = mycardspeed.text;
-        var hpstr = tempHp.ToString();
+        var hpstr = myCardHp[roundIndex - 1].ToString();
         for (int i = 0; i < hpstr.Length; i++)
         {
             mycardhp.text += string.Format("<sprite={0}>", int.Parse(hpstr.Substring(i, 1)) + 10);
@@ -470,26 +455,22 @@ public class GameView : BaseView
         //暂停1
         yield return new WaitForSeconds(0.75f);
         //数值
-        tempValue = enemyCardAtk[roundIndex - 1];
-        tempDef = enemyCardDef[roundIndex - 1];
-        tempSpeed = enemyCardSpeed[roundIndex - 1];
-        tempHp = enemyCardHp[roundIndex - 1];
-        atkstr = tempValue.ToString();
+        atkstr = enemyCardAtk[roundIndex - 1].ToString();
         for (int i = 0; i < atkstr.Length; i++)
         {
             enemycardatk.text += string.Format("<sprite={0}>", atkstr.Substring(i, 1));
         }
-        defstr = tempDef.ToString();
+        defstr = enemyCardDef[roundIndex - 1].ToString();
         for (int i = 0; i < defstr.Length; i++)
         {
             enemycarddef.text += string.Format("<sprite={0}>", defstr.Substring(i, 1));
         }
-        speedstr = tempSpeed.ToString();
+        speedstr = enemyCardSpeed[roundIndex - 1].ToString();
         for (int i = 0; i < speedstr.Length; i++)
         {
             enemycardspeed.text += string.Format("<sprite={0}>", speedstr.Substring(i, 1));
         }
-        hpstr = tempHp.ToString();
+        hpstr = enemyCardHp[roundIndex - 1].ToString();
         for (int i = 0; i < hpstr.Length; i++)
         {
             enemycardhp.text += string.Format("<sprite={0}>", int.Parse(hpstr.Substring(i, 1)) + 10);
@@ -662,12 +643,11 @@ public class GameView : BaseView
             }
             // Turns alternate, so with i running 0 to 3 each side attacks exactly twice.
             firstAttack = !firstAttack;
-            var ex = 1;
             var tempId = playerTurn ? myCardId[roundIndex - 1] : enemyCardId[roundIndex - 1];
             // Skill types 5 to 8 show the damage split by five. For example, a hit of 100 shows
             // "-20", with integer division. roundDamage itself and the HP change are not divided.
-            ex = DataManager.Get().DinosaurDatas[tempId].SkillType >= 5 && DataManager.Get().DinosaurDatas[tempId].SkillType <= 8 ? 5 : 1;
-            var damage = roundDamage[roundIndex - 1] / ex;
+            var damageDivisor = DataManager.Get().DinosaurDatas[tempId].SkillType >= 5 && DataManager.Get().DinosaurDatas[tempId].SkillType <= 8 ? 5 : 1;
+            var damage = roundDamage[roundIndex - 1] / damageDivisor;
 
             //展示技能名称
             skillname.gameObject.SetActive(true);
@@ -700,14 +680,12 @@ public class GameView : BaseView
             yield return new WaitForSeconds(4f);
             //数值
             enemycardhp.text = mycardhp.text = ""; 
-            tempHp = myHp;
-            hpstr = tempHp.ToString();
+            hpstr = myHp.ToString();
             for (int j = 0; j < hpstr.Length; j++)
             {
                 mycardhp.text += string.Format("<sprite={0}>", int.Parse(hpstr.Substring(j, 1)) + 10);
             }
-            tempHp = enemyHp;
-            hpstr = tempHp.ToString();
+            hpstr = enemyHp.ToString();
             for (int j = 0; j < hpstr.Length; j++)
             {
                 enemycardhp.text += string.Format("<sprite={0}>", int.Parse(hpstr.Substring(j, 1)) + 10);
@@ -771,14 +749,12 @@ public class GameView : BaseView
         // Redraws both HP values so the reflected damage shows before Fight's own redraw four
         // seconds later.
         enemycardhp.text = mycardhp.text = "";
-        var tempHp = myHp;
-        var hpstr = tempHp.ToString();
+        var hpstr = myHp.ToString();
         for (int j = 0; j < hpstr.Length; j++)
         {
             mycardhp.text += string.Format("<sprite={0}>", int.Parse(hpstr.Substring(j, 1)) + 10);
         }
-        tempHp = enemyHp;
-        hpstr = tempHp.ToString();
+        hpstr = enemyHp.ToString();
         for (int j = 0; j < hpstr.Length; j++)
         {
             enemycardhp.text += string.Format("<sprite={0}>", int.Parse(hpstr.Substring(j, 1)) + 10);
@@ -821,11 +797,11 @@ public class GameView : BaseView
                     // RewardCardId is 1-based, while DinosaurDatas and DinosaurCardCount are
                     // indexed from 0, hence the - 1.
                     cardreward.sprite = DataManager.Get().DinosaurDatas[DataManager.Get().MapDatas[DataManager.Get().MapIndex].RewardCardId - 1].Card;
-                    int tempValue = DataManager.Get().GetOriginalDinosaurAttack(DataManager.Get().MapDatas[DataManager.Get().MapIndex].RewardCardId - 1);
+                    int tempAtk = DataManager.Get().GetOriginalDinosaurAttack(DataManager.Get().MapDatas[DataManager.Get().MapIndex].RewardCardId - 1);
                     int tempDef = DataManager.Get().GetOriginalDinosaurDefence(DataManager.Get().MapDatas[DataManager.Get().MapIndex].RewardCardId - 1);
                     int tempSpeed = DataManager.Get().GetOriginalDinosaurSpeed(DataManager.Get().MapDatas[DataManager.Get().MapIndex].RewardCardId - 1);
                     int tempHp = DataManager.Get().GetOriginalDinosaurHp(DataManager.Get().MapDatas[DataManager.Get().MapIndex].RewardCardId - 1);
-                    var atkstr = tempValue.ToString();
+                    var atkstr = tempAtk.ToString();
                     cardrewardatk.text = "";
                     for (int i = 0; i < atkstr.Length; i++)
                     {
@@ -932,7 +908,7 @@ public class GameView : BaseView
         SoundManager.Instance.PlaySound(Audio_Type_Enum.Audio_Type_Click);
         // The coins, save and scene change all happen inside the callback handed to
         // PlayRewardVideo, not when the button is pressed.
-        AdManager.Get().PlayRewardVideo(new System.Action(() => 
+        AdManager.Get().PlayRewardVideo(() => 
         {
             DataManager.Get().Coin += rewardCount * rewardAdTimes;
             ES3.Save("Coin", DataManager.Get().Coin);
@@ -941,7 +917,7 @@ public class GameView : BaseView
             UIManager.Get().CreateView(UI_Type_Enum.E_Menu);
             UIManager.Get().CreateView(GameManager.Get().GameMode == GameMode.GameMode_Map ? UI_Type_Enum.E_Map : UI_Type_Enum.E_Battle);
             LoadingManager.Get().LoadNextScene("scene_menu");
-        }));
+        });
     }
 
     private void Confirm()
