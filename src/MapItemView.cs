@@ -124,7 +124,7 @@ public class MapItemView : BaseView
             {
                 // HP digits use sprites 10–19 instead of 0–9, so an HP of 34 becomes
                 // <sprite=13><sprite=14>.
-                cardhp.text += string.Format("<sprite={0}>", int.Parse(hpStr.Substring(i, 1)) + 10);;
+                cardhp.text += string.Format("<sprite={0}>", int.Parse(hpStr.Substring(i, 1)) + 10);
             }
             cardquality.text = DataManager.Get().DinosaurDatas[DataManager.Get().MapDatas[index].RewardCardId - 1].Quality + "卡";
             cardname.text = DataManager.Get().DinosaurDatas[DataManager.Get().MapDatas[index].RewardCardId - 1].Name;

@@ -233,8 +233,8 @@ public class OpenPackageView : BaseView
                 UINotify.Get().SendNotification(UIEvent.OnGuideNotifycation);
             }
             stepIndex = 2;
-            root.gameObject.SetActive(false);
-            list.gameObject.SetActive(true);
+            root.SetActive(false);
+            list.SetActive(true);
             listAnim.DORestart(false);
             for (int i = 0; i < tempCardId.Count; i++)
             {
@@ -344,7 +344,7 @@ public class OpenPackageView : BaseView
         ES3.Save("Coin", DataManager.Get().Coin);
         UINotify.Get().SendNotification(UIEvent.UpdateCoin);
         DataManager.Get().DinosaurCardCount[cardId[cardIndex]]  -= curRecycleCount;
-        ES3.Save<int[]>("DinosaurCardCount", DataManager.Get().DinosaurCardCount);
+        ES3.Save("DinosaurCardCount", DataManager.Get().DinosaurCardCount);
         // Remove drops only the first matching id, so duplicates of this card elsewhere in the
         // pack stay in the list.
         tempCardId.Remove(cardId[cardIndex]);
@@ -353,10 +353,10 @@ public class OpenPackageView : BaseView
 
     IEnumerator UpdateCard()
     {
-        // Cards of quality above 4 get sound value 4 and the special trigger. They show the card
+        // Cards of quality above 4 get the dinosaur cry and the special trigger. They show the card
         // back first and switch to the face after 0.75 s, with a further 0.25 s hold. Other cards
         // show their face at once and unblock after 0.333 s.
-        SoundManager.Get().PlaySound((Audio_Type_Enum)(DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? 4 : 0));
+        SoundManager.Get().PlaySound(DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? Audio_Type_Enum.Audio_Type_DragonCry : Audio_Type_Enum.Audio_Type_None);
         animator.SetTrigger(DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? "showup_speical" : "showup_normal");
         card.sprite = DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber > 4 ? UIManager.Get().UIData.UI_CardBack : DataManager.Get().DinosaurDatas[cardId[cardIndex]].Card;
         if (DataManager.Get().DinosaurDatas[cardId[cardIndex]].QualityNumber <= 4)
@@ -373,7 +373,7 @@ public class OpenPackageView : BaseView
         recyclebtn.gameObject.SetActive(!isInSlot && curCardCount > 1);
         // Ownership is saved as each card is revealed, not when the summary is reached.
         DataManager.Get().DinosaurCardCount[cardId[cardIndex]]++;
-        ES3.Save<int[]>("DinosaurCardCount", DataManager.Get().DinosaurCardCount);
+        ES3.Save("DinosaurCardCount", DataManager.Get().DinosaurCardCount);
         // Below 10 copies, the text also shows how many more are needed. For example, 7 owned
         // shows 3 remaining.
         count.text = curCardCount >= 10 ? string.Format("当前卡牌数量：{0}张。{1}", curCardCount, isInSlot ? "\n无法回收上阵卡牌。" : "") : string.Format("当前卡牌数量：{0}张，距离狂暴模式还差{1}张。{2}", curCardCount, 10 - curCardCount, isInSlot ? "\n无法回收上阵卡牌。" : "");

@@ -407,7 +407,7 @@ public class PrepareView : BaseView
                 if (DataManager.Get().DinosaurCardCount[i] != 0 && cardIndex != i)
                 {
                     CardItemView cardItem = UIManager.Get().CreateView<CardItemView>(UI_Type_Enum.E_CardItem);
-                    MyTools.AddChild_ClearAll(cardItem.transform, switchpopuproot, true);
+                    cardItem.transform.AddChild_ClearAll(switchpopuproot);
                     // Each item gets this slot index and UpdateCard as its callback.
                     cardItem.InitUI(slotIndex, i, true, UpdateCard, atk, def, speed, hp);
                     cardItems.Add(cardItem);

@@ -34,7 +34,7 @@ public class SaveLoadManagerMethodBinaryEncrypted : SaveLoadManagerEncrypter, IS
         catch (CryptographicException e)
         {
             Debug.LogError("[MMSaveLoadManager] Encryption key error: " + e.Message);
-            return (null as object);
+            return null;
         }
         memoryStream.Position = 0;
         var objectToLoad = binaryReader.Deserialize(memoryStream);

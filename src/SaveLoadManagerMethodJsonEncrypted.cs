@@ -35,7 +35,7 @@ public class SaveLoadManagerMethodJsonEncrypted : SaveLoadManagerEncrypter, ISav
                 catch (CryptographicException e)
                 {
                     Debug.LogError("[MMSaveLoadManager] Encryption key error: " + e.Message);
-                    return (null as object);
+                    return null;
                 }
 
                 memoryStream.Position = 0;
