@@ -480,10 +480,8 @@ public class CardInventoryView : BaseView
         DataManager.Get().DinosaurCardCount[selectCardIndex] -= curRecycleCount;
         ES3.Save(nameof(DataManager.DinosaurCardCount), DataManager.Get().DinosaurCardCount);
         requaireRefresh = true;
-        // allCardItems was filled in descending card index, so card i sits at position Length - 1
-        // - i. The constant 79 gives that position only when DinosaurCardCount has exactly 80
-        // entries.
-        allCardItems[79 - selectCardIndex].UpdateCount();
+        // allCardItems was filled in descending card index, so card i sits at position Length - 1 - i.
+        allCardItems[DataManager.Get().DinosaurCardCount.Length - 1 - selectCardIndex].UpdateCount();
         UINotify.Get().SendNotification(UIEvent.UpdateCard);
     }
 

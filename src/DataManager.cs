@@ -305,7 +305,7 @@ public class DataManager : Singleton<DataManager>
             StoreRefreshTime = ES3.Load<int>("StoreRefreshTime");
             // Only the saved day of the year is compared, not the full date. Any later launch on a
             // different day sets the flag so the store gets a new stock.
-            StoreRefresh = StoreRefreshTime == DateTime.Now.DayOfYear ? false : true;
+            StoreRefresh = StoreRefreshTime != DateTime.Now.DayOfYear;
             StoreCardId = ES3.Load<int[]>("StoreCardId");
             StoreCardSoldOut = ES3.Load<bool[]>("StoreCardSoldOut");
             // 上次抽卡时间
@@ -749,7 +749,7 @@ public class DataManager : Singleton<DataManager>
         int myAttack = (int)(DinosaurDatas[myId].Attack + DinosaurDatas[myId].Attack * myRatio / 100);
         int enemyAttack = (int)(DinosaurDatas[enemyId].Attack + DinosaurDatas[enemyId].Attack * enemyRatio / 100);
         // A tie goes to the player.
-        bool result = myAttack - enemyAttack >= 0 ? true : false;
+        bool result = myAttack - enemyAttack >= 0;
         // damage gets the smaller of the two values, the one from the losing side.
         damage = result ? enemyAttack : myAttack;
         return result;

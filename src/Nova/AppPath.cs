@@ -13,8 +13,8 @@ namespace Nova
         /// </summary>
         public static void OnInit()
         {
-            var _temp= AssetsResFolder;
-            _temp = CacheResFolder;
+            _ = AssetsResFolder;
+            _ = CacheResFolder;
         }
 
         public static string AssetsResFolder

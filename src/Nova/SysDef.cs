@@ -50,8 +50,7 @@ namespace Nova
 
         public static void OnInit()
         {
-            // This literal matches TARGET_FPS, so change both together.
-            UnityEngine.Application.targetFrameRate = 30;
+            UnityEngine.Application.targetFrameRate = TARGET_FPS;
         }
         public static void InitResPath()
         {
