@@ -297,7 +297,7 @@ public class CardInventoryView : BaseView
         switchpopup.SetActive(false);
     }
 
-    private void UpdateMyCard(int temp)
+    private void UpdateMyCard(int selectedCardIndex)
     {
         // Marks the switch list as stale, since the slot now holds a different card.
         requaireRefresh = true;

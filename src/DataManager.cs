@@ -816,7 +816,7 @@ public class DataManager : Singleton<DataManager>
             List<int> dinosaurPower = new List<int>();
             List<int> qualityPower = new List<int>();
             int realPower;
-            int abs;
+            int gap;
             do
             {
                 bestIndex.Clear();
@@ -848,24 +848,24 @@ public class DataManager : Singleton<DataManager>
                         break;
                     }
                 }
-                abs = realPower - battlePower;
+                gap = realPower - battlePower;
                 myPower = 0;
                 // A team more than 10000 below the target is not drawn again. Random cards get
                 // extra copies until the gap is under 10000, and then the loop ends.
-                if (abs < -10000)
+                if (gap < -10000)
                 {
                     // If a chosen card's bonus is 0, that copy does not close the gap.
-                    while (abs < -10000)
+                    while (gap < -10000)
                     {
                         int addIndex = UnityEngine.Random.Range(0, 3);
                         cardCount[addIndex]++;
-                        abs += qualityPower[addIndex];
+                        gap += qualityPower[addIndex];
                         myPower += qualityPower[addIndex];
                     }
                     realPower += myPower;
                     break;
                 }
-            } while (abs >= 10000);
+            } while (gap >= 10000);
             BattleEnemyState[i] = true;
             BattleEnemyDifficulty[i] = difficulty;
             BattleEnemyHead[i] = UnityEngine.Random.Range(0, 50);

@@ -1,4 +1,3 @@
-using System.Security.Policy;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -24,7 +23,7 @@ public class LotteryView : BaseView
     private int lastRewardIndex;//上次奖励索引
     private int targetRewardIndex;
     private int finalRewardIndex;
-    private float tempRewardIndex;//目前奖励索引
+    private float curRewardIndex;//目前奖励索引
     private float rewardIncreaseTimer;
     private float rewardIncreaseTime;
 
@@ -68,15 +67,15 @@ public class LotteryView : BaseView
         if (isDrawing)
         {
             // Fast phase: the highlight moves one slot per frame until targetRewardIndex.
-            if (tempRewardIndex < targetRewardIndex)
+            if (curRewardIndex < targetRewardIndex)
             {
-                tempRewardIndex += 1f;
+                curRewardIndex += 1f;
                 for (int i = 0; i < select.Length; i++)
                 {
-                    select[i].SetActive(tempRewardIndex % select.Length == i);
+                    select[i].SetActive(curRewardIndex % select.Length == i);
                 }
             }
-            else if (tempRewardIndex < finalRewardIndex)//速度减慢，得到奖励
+            else if (curRewardIndex < finalRewardIndex)//速度减慢，得到奖励
             {
                 // Slow phase: each step waits 0.04 s longer than the last (0.01, 0.05, 0.09 … 0.37
                 // s) over the final 10 slots.
@@ -84,12 +83,12 @@ public class LotteryView : BaseView
                 {
                     rewardIncreaseTimer = Time.time;
                     rewardIncreaseTime += 0.04f;
-                    tempRewardIndex += 1f;
+                    curRewardIndex += 1f;
                     for (int i = 0; i < select.Length; i++)
                     {
-                        select[i].SetActive(tempRewardIndex % select.Length == i);
+                        select[i].SetActive(curRewardIndex % select.Length == i);
                     }
-                    if (tempRewardIndex == finalRewardIndex)
+                    if (curRewardIndex == finalRewardIndex)
                     {
                         rewardIncreaseTimer = Time.time;
                         // The highlight holds on the prize for 0.25 s before OnDrawFinished.
@@ -186,7 +185,7 @@ public class LotteryView : BaseView
         finalRewardIndex = 6 * select.Length + rewardIndex;
         // Starts from the previous prize slot, so the highlight continues from where it last
         // stopped.
-        tempRewardIndex = lastRewardIndex;
+        curRewardIndex = lastRewardIndex;
         rewardIncreaseTimer = Time.time;
         rewardIncreaseTime = 0.01f;
         lastRewardIndex = rewardIndex;

@@ -423,7 +423,7 @@ public class PrepareView : BaseView
         switchpopup.SetActive(false);
     }
 
-    private void UpdateCard(int temp)
+    private void UpdateCard(int selectedCardIndex)
     {
         // Hide the switch list, then redraw the power and all three slots from DataManager.
         switchpopup.SetActive(false);
